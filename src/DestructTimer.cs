@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class DestructTimer : MonoBehaviour {
+    public float destructTimer = 5f;
+
+    private void OnEnable()
+    {
+        Destroy(gameObject, destructTimer);
+    }
+}

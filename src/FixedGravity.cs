@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class FixedGravity : MonoBehaviour {
+    public bool usegrav;
+    Rigidbody rb;
+
+    public float fallspeed = 1f;
+
+    private void Awake()
+    {
+        rb = GetComponentInParent<Rigidbody>();
+    }
+
+    private void FixedUpdate()
+    {
+        usegrav = rb.velocity.y < 0;
+        if (usegrav)
+            rb.velocity += Vector3.down * fallspeed * Time.deltaTime * 10;
+    }
+}

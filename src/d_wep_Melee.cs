@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class d_wep_Melee : Weapon {
+
+}
