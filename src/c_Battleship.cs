@@ -184,7 +184,7 @@ public class c_Battleship : ControlledObj
 
 	public void PartDestruct (d_Materiel subobject)
 	{
-		if (subobject.subObjectType == d_Materiel.SubObjectType.Engine) 
+		if (subobject.subObjectType == d_Materiel.SubObjectType.engine) 
 		{
 			moveSpeed -= (fullspeed/speedLossOnEngineDestruct);
 			baseRotSpeed -= (fullturn/speedLossOnEngineDestruct);

@@ -495,7 +495,7 @@ public class c_Mech : ControlledObj {
 			else
 				return;
 		}
-		else if(b.oftype == p_Boon.BoonType.hull) 
+		else if(b.oftype == p_Boon.BoonType.armor) 
 		{
             float playerhullmod = dd is p_playerController ? g_GameManager.gm.playerHullMod : g_GameManager.gm.nonPlayerHullMod;
             if (materiel.hull >= materiel.maxhull * playerhullmod){

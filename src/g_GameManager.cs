@@ -445,7 +445,7 @@ public class g_GameManager : MonoBehaviour {
         {
             if (count != 0) { AddToBattleLog(storedDamager.getddName, Mathf.RoundToInt(storedDamage) + "d-" + count + storedDamageType, target, Color.white); }
 
-            if (type == d_antiMateriel.projType.grenade || type == d_antiMateriel.projType.pellet || type == d_antiMateriel.projType.knife)
+            if (type == d_antiMateriel.projType.explosion || type == d_antiMateriel.projType.pellet || type == d_antiMateriel.projType.knife)
             {
                 storedDamager = damager;
                 storedDamaged = damaged;
