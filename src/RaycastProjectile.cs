@@ -90,10 +90,6 @@ public class RaycastProjectile : MonoBehaviour
         }
         currentpos = transform.position;
         startpos = transform.position;
-        if (heightfactor != 0)
-        {
-            height = Vector3.Distance(startpos, targetpos) * heightfactor;
-        }
 
         if (parabola)
         {
@@ -102,6 +98,10 @@ public class RaycastProjectile : MonoBehaviour
             {
                 targetpos += new Vector3(UnityEngine.Random.Range(-inaccV, inaccV), 0, UnityEngine.Random.Range(-inaccH, inaccH));
             }
+        }
+        if (heightfactor != 0)
+        {
+            height = Vector3.Distance(startpos, targetpos) * heightfactor;
         }
 
         internalinterval = 0;

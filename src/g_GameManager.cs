@@ -53,6 +53,7 @@ public class g_GameManager : MonoBehaviour {
 
     DamageDealer storedDamager;
     d_Materiel storedDamaged;
+    string storedTarget;
     d_antiMateriel.projType storedDamageType;
     float storedDamage;
     int count;
@@ -443,12 +444,13 @@ public class g_GameManager : MonoBehaviour {
             }
         } else
         {
-            if (count != 0) { AddToBattleLog(storedDamager.getddName, Mathf.RoundToInt(storedDamage) + "d-" + count + storedDamageType, target, Color.white); }
+            if (count != 0) { AddToBattleLog(storedDamager.getddName, Mathf.RoundToInt(storedDamage) + "d-" + count + storedDamageType, storedTarget, Color.white); }
 
             if (type == d_antiMateriel.projType.explosion || type == d_antiMateriel.projType.pellet || type == d_antiMateriel.projType.knife)
             {
                 storedDamager = damager;
                 storedDamaged = damaged;
+                storedTarget = target;
                 storedDamageType = type;
                 storedDamage = dmg;
                 count = 1;

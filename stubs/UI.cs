@@ -1,0 +1,118 @@
+// Stands in for UnityEngine.UI, UnityEngine.Events, UIBehaviour and Canvas: plain UI state, button listeners, canvas scaling.
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+    public sealed class Canvas : Behaviour
+    {
+        public RenderMode renderMode;
+        public Camera worldCamera;
+        public float scaleFactor = 1;
+        public float referencePixelsPerUnit = 100;
+    }
+}
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public class UnityEvent
+    {
+        [System.NonSerialized] List<UnityAction> listeners = new List<UnityAction>();
+
+        public void AddListener(UnityAction call) => listeners.Add(call);
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in listeners.ToArray()) call();
+        }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void OnEnable() { }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        public Color color = Color.white;
+    }
+
+    public class Text : Graphic
+    {
+        public string text;
+    }
+
+    public class Image : Graphic
+    {
+        public Sprite sprite;
+        public float fillAmount = 1;
+    }
+
+    public class RawImage : Graphic
+    {
+        public Texture texture;
+    }
+
+    public class Selectable : UIBehaviour { }
+
+    public class Button : Selectable
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+
+        [System.NonSerialized] ButtonClickedEvent clicked;
+
+        public ButtonClickedEvent onClick => clicked ??= new ButtonClickedEvent();
+    }
+
+    public class Toggle : Selectable
+    {
+        public bool isOn;
+    }
+
+    public class Slider : Selectable
+    {
+        public float value;
+    }
+
+    public class Scrollbar : Selectable
+    {
+        public float value;
+    }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
+
+        public ScaleMode uiScaleMode;
+        [SerializeField] protected ScreenMatchMode m_ScreenMatchMode;
+        [SerializeField] protected Vector2 m_ReferenceResolution = new Vector2(800, 600);
+        [SerializeField] protected float m_MatchWidthOrHeight;
+        [SerializeField] protected float m_ReferencePixelsPerUnit = 100;
+        [System.NonSerialized] Canvas target;
+
+        protected override void OnEnable() => target = GetComponent<Canvas>();
+
+        void Update()
+        {
+            if (uiScaleMode == ScaleMode.ScaleWithScreenSize) HandleScaleWithScreenSize();
+        }
+
+        protected virtual void HandleScaleWithScreenSize() { }
+
+        protected void SetScaleFactor(float scaleFactor) => target.scaleFactor = scaleFactor;
+
+        protected void SetReferencePixelsPerUnit(float referencePixelsPerUnit) => target.referencePixelsPerUnit = referencePixelsPerUnit;
+    }
+}
