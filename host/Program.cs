@@ -113,7 +113,13 @@ public static class Program
         m.Invoke(c, args);
     }
 
-    static object Parse(string s, Type t) => t.IsEnum ? Enum.Parse(t, s, true) : Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+    static object Parse(string s, Type t)
+    {
+        if (t.IsEnum) return Enum.Parse(t, s, true);
+        if (t != typeof(Color)) return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+        float[] f = s.Split(',').Select(Float).ToArray();
+        return new Color(f[0], f[1], f[2], f.Length > 3 ? f[3] : 1);
+    }
 
     static void Menu(Component c, string name)
     {

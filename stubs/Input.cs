@@ -21,20 +21,19 @@ namespace UnityEngine
     public static class Input
     {
         static readonly Keys<KeyCode> keys = new Keys<KeyCode>();
-        static readonly Keys<int> mouse = new Keys<int>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static void SetKey(KeyCode k, bool down) => keys.Set(k, down);
-        public static void SetMouseButton(int b, bool down) => mouse.Set(b, down);
+        public static void SetMouseButton(int b, bool down) => keys.Set(KeyCode.Mouse0 + b, down);
         public static void SetAxis(string name, float v) => axes[name] = v;
-        internal static void EndFrame() { keys.EndFrame(); mouse.EndFrame(); }
+        internal static void EndFrame() => keys.EndFrame();
 
         public static bool GetKey(KeyCode k) => keys.Held(k);
         public static bool GetKeyDown(KeyCode k) => keys.Down(k);
         public static bool GetKeyUp(KeyCode k) => keys.Up(k);
         public static bool GetButton(string name) => GetAxis(name) != 0;
-        public static bool GetMouseButton(int b) => mouse.Held(b);
-        public static bool GetMouseButtonDown(int b) => mouse.Down(b);
+        public static bool GetMouseButton(int b) => keys.Held(KeyCode.Mouse0 + b);
+        public static bool GetMouseButtonDown(int b) => keys.Down(KeyCode.Mouse0 + b);
         public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : 0;
         public static Vector2 mouseScrollDelta => new Vector2(0, GetAxis("Mouse ScrollWheel"));
     }

@@ -70,13 +70,13 @@ public class SandboxTests
     [Fact]
     public void CrosshairCyclesAndTints()
     {
-        string o = Program.Run("load sandbox\nrun 1\ntap Mouse1");
+        string o = Program.Run("load sandbox\nrun 1\nmouse 1 down\nrun 1\nmouse 1 up");
         Assert.Contains("Canvas/CrosshairName: Dot", o);
         Assert.Contains("Canvas/CrosshairName: Cross", o);
         Assert.Contains("Canvas/CrosshairName: Dot", Program.Run("tap Mouse1\ntap Mouse1"));
         Image img = Get("Crosshair").GetComponent<Image>();
         Assert.Equal("Dot", img.sprite.name);
-        img.GetComponent<V_SMC_Handler>().ChangeColor(Color.red);
+        Program.Run("send Crosshair V_SMC_Handler ChangeColor 1,0,0");
         Assert.Equal(Color.red, img.color);
     }
 
