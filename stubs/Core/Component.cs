@@ -27,7 +27,7 @@ namespace UnityEngine
         {
             if (EngineLoop.building || destroyed) return;
             if (!awoken && go.activeInHierarchy) { awoken = true; EngineLoop.Send(this, "Awake", null); }
-            bool now = !destroyed && on && go.activeInHierarchy;
+            bool now = on && go.activeInHierarchy;
             if (now != live) { live = now; EngineLoop.Send(this, now ? "OnEnable" : "OnDisable", null); }
         }
     }

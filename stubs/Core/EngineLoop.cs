@@ -44,8 +44,7 @@ namespace UnityEngine
             Time.deltaTime = 0.02f * Time.timeScale;
             Time.time += Time.deltaTime;
             frame++;
-            foreach (var b in All<Behaviour>().ToList())
-                if (b.live && !b.started) { b.started = true; Send(b, "Start", null); }
+            Starts();
             for (accumulator += Time.deltaTime; accumulator > Time.fixedDeltaTime - 1e-5f; accumulator -= Time.fixedDeltaTime)
             {
                 Time.deltaTime = Time.fixedDeltaTime;
@@ -53,6 +52,7 @@ namespace UnityEngine
                 Physics.Step(Time.fixedDeltaTime);
             }
             Time.deltaTime = 0.02f * Time.timeScale;
+            Starts();
             Each("Update");
             foreach (var r in routines.ToList())
                 if (r.from == frame) continue;
@@ -68,11 +68,17 @@ namespace UnityEngine
             for (int i = 0; i < dying.Count; i++)
                 if (dying[i].at <= Time.time) { var o = dying[i].o; dying.RemoveAt(i--); Kill(o); }
             objects.RemoveAll(g => g.destroyed);
-            if (pending != null) { LoadScene(pending); pending = null; }
+            if (pending != null) { var n = pending; pending = null; LoadScene(n); }
             loading?.Step();
             Input.EndFrame();
             XCI.EndFrame();
             GUI.EndFrame();
+        }
+
+        static void Starts()
+        {
+            foreach (var b in All<Behaviour>().ToList())
+                if (b.live && !b.started) { b.started = true; Send(b, "Start", null); }
         }
 
         static void Each(string message)

@@ -88,7 +88,7 @@ namespace UnityEngine
         static bool Serial(Type t) =>
             t.IsArray ? Serial(t.GetElementType()) :
             t.IsGenericType ? t.GetGenericTypeDefinition() == typeof(List<>) && Serial(t.GetGenericArguments()[0]) :
-            t.IsPrimitive || t.IsEnum || t == typeof(string) || t.Assembly == stubs ||
+            t.IsPrimitive || t.IsEnum || t == typeof(string) || t.Assembly == stubs || t.IsSubclassOf(typeof(Object)) ||
             t.Assembly != typeof(object).Assembly && (t.Attributes & TypeAttributes.Serializable) != 0;
 
         static object Value(object v, Dictionary<Object, Object> map)
