@@ -12,7 +12,11 @@ public static partial class Scenes
     static Dictionary<string, GameObject> kit;
     static Material[][] paint;
 
-    public static ControlledObj[] BuildMachines() => new[] { Striker(), Bulwark(), Howitzer() };
+    public static ControlledObj[] BuildMachines()
+    {
+        Kit();
+        return new[] { Striker(), Bulwark(), Howitzer() };
+    }
 
     public static ProjectilePool BuildPool()
     {
@@ -27,14 +31,15 @@ public static partial class Scenes
     // A prefab shared by the machines and the pool of the scene being built.
     static GameObject K(string n)
     {
-        if (kit == null || !kit["Shell"]) BuildKit();
+        Kit();
         return kit[n];
     }
 
     static GameObject MFx(string n) => kit[n] = Obj(n, PrefabRoot());
 
-    static void BuildKit()
+    static void Kit()
     {
+        if (kit != null && kit["Shell"]) return;
         kit = new Dictionary<string, GameObject>();
         paint = new[] { "Olive", "Rust", "Navy" }.Select(s => new[] { "Base", "Trim", "Joint", "Armor" }
             .Select(k => new Material { name = s + k }).ToArray()).ToArray();
@@ -149,7 +154,6 @@ public static partial class Scenes
     // What every machine has; the caller fills the returned WeaponSelector's wep.
     static WeaponSelector MBody(string name, out c_Mech m)
     {
-        K("Shell");
         var go = Obj(name, PrefabRoot());
         go.layer = 8;
         var t = go.transform;

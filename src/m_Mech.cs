@@ -111,13 +111,13 @@ public class m_Mech : MonoBehaviour
 
         if (isDashing)
         {
-            // During a dash the stick is scaled to full deflection, or replaced by the root's
+            // During a dash the stick is scaled to full deflection, or replaced by the body's
             // forward axis when there is no input, and written back into lsx and lsy.
             var dashlsv3 = new Vector3(lsx, 0, lsy).normalized;
 
             if(dashlsv3 == Vector3.zero)
             {
-                dashlsv3 = transform.root.forward.normalized;
+                dashlsv3 = Vector3.forward;
             }
 
             lsy = dashlsv3.z;

@@ -1,10 +1,14 @@
 using System.Linq;
 using UnityEngine;
+using XboxCtrlrInput;
 using Xunit;
 
 // J17-J27, J29, J30 in scene `arena`: player 1 on pad 1, player 2 standing in front of it as the target.
-public class MechTests
+public class MechTests : System.IDisposable
 {
+    // The player count lives on across scenes: leave it as found.
+    public void Dispose() => g_CountOfPlayers.playerCounter.playerCount = 1;
+
     static string R(string s) => Program.Run(s);
     static p_playerController P(int n) => EngineLoop.All<p_playerController>().First(p => p.myint == n && p.gameObject.activeInHierarchy);
     static c_Mech M(int n) => (c_Mech)P(n).co;
@@ -18,11 +22,12 @@ public class MechTests
     static T Active<T>() where T : Component => EngineLoop.All<T>().Last(c => c.gameObject.activeInHierarchy);
 
     // Two players, player 1 on machine `machine` (0 Striker, 1 Bulwark, 2 Howitzer), player 2 d metres ahead of it facing it;
-    // the arena's AI is switched off unless asked for.
+    // the arena's AI is switched off unless asked for; pad 1 starts released.
     static string Arena(int machine = 0, float d = 8, bool ai = false)
     {
-        string o = R("pad 1 LeftStick up\npad 1 RightBumper up\npad 1 Back up\npad 1 LeftStickY 0\npad 1 RightTrigger 0\n" +
-            "load arena\nkey P\ntap Alpha2\nup P\nrun 2");
+        foreach (var x in System.Enum.GetValues<XboxAxis>()) XCI.SetAxis(1, x, 0);
+        foreach (var k in System.Enum.GetValues<XboxButton>()) XCI.SetButton(1, k, false);
+        string o = R("load arena\nkey P\ntap Alpha2\nup P\nrun 2");
         foreach (var s in EngineLoop.All<aiB_Shoot>()) s.transform.root.gameObject.SetActive(ai);
         if (machine > 0) o += R(Switch(machine));
         Transform a = M(1).transform, b = M(2).transform;
@@ -32,14 +37,12 @@ public class MechTests
     }
 
     [Fact]
-    public void J17_DriveTurnsClimbsAnimatesLegsAndStopsWithoutFuel()
+    public void J17_DriveTurnsClimbsAndAnimatesLegs()
     {
         Arena(0, -30);
         Vector3 start = M(1).transform.position;
         float yaw = M(1).transform.eulerAngles.y;
-        string o = R("key F\ntap R\nup F\npad 1 LeftStickY 1\nrun 50");
-        Assert.Contains("10mps/10", o);
-        Assert.Contains("Fuel:98", o);
+        Assert.Contains("10mps/10", R("pad 1 LeftStickY 1\nrun 50"));
         Assert.InRange(Vector3.Distance(start, M(1).transform.position), 8, 9);
         Assert.Equal(1, M(1).GetComponentInChildren<LegAnimController>().leganimator.GetFloat("zFloat"), 1);
         R("pad 1 RightStickX 1\nrun 10\npad 1 RightStickX 0");
@@ -56,7 +59,7 @@ public class MechTests
     }
 
     [Fact]
-    public void FuelDrainsOnePerSecondOneMoreAtFullStickAndEmptyStops()
+    public void J17_FuelDrainsOnePerSecondOneMoreAtFullStickAndEmptyStops()
     {
         Arena(0, -30);
         R("key F\ntap R\nup F\nrun 50");
@@ -69,7 +72,7 @@ public class MechTests
     }
 
     [Fact]
-    public void J18_DashImpulseToggleAndCountdown()
+    public void J18_DashImpulseToggleAndCountdownOverdriveOnHover()
     {
         Arena(0, -30);
         R(Tap("A") + "run 20");
@@ -82,6 +85,12 @@ public class MechTests
         Assert.Equal("1", P(1).UIandCam.dashcount.text);
         R("run 40");
         Assert.True(P(1).UIandCam.dashtoggle.isOn);
+
+        R(Switch(2) + "\npad 1 A\nrun 2");
+        Assert.False(Mover(1).isDashing);
+        Assert.Equal(20, Mover(1).topSpeedH);
+        R("pad 1 A up\nrun 2");
+        Assert.Equal(10, Mover(1).topSpeedH);
     }
 
     [Fact]
@@ -134,7 +143,7 @@ public class MechTests
         Assert.True(M(1).warning.activeSelf);
         R("pad 1 RightTrigger 1\nrun 5");
         Assert.Equal(90, M(1).mortarangle);
-        Assert.Equal(M(1).maxrange.position, M(1).warning.transform.position);
+        Assert.True(Vector3.Distance(M(1).maxrange.position, M(1).warning.transform.position) < 0.01f);
         R("pad 1 RightTrigger 0\n" + Tap("Y"));
         Assert.Equal("MG:40/3", P(1).UIandCam.weptext.text);
         Assert.False(M(1).warning.activeSelf);
