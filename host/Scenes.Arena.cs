@@ -84,7 +84,6 @@ public static partial class Scenes
         gm.origPlayerController = player.gameObject;
         var canvas = Add<Canvas>(Obj("Canvas", gm.transform)).transform;
         var menu = (gm.gamemanagerUI = Obj("PauseMenu", canvas)).transform;
-        ALabel("Title", menu, "Paused");
         AButton(menu, "BackToMain", gm.BackToMain);
         AButton(menu, "Restart", gm.RestartScene);
         AButton(menu, "ResetLog", gm.ResetBattleLog);

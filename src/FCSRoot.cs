@@ -53,7 +53,7 @@ public class FCSRoot : MonoBehaviour
 			fcsTarget.position = closecast.point; 
 			hitsomething = true;
 
-            if (checkTarget)
+            if (checkTarget && checkdist == currclose)
             {
                 currtargetdd = hit[i].collider.GetComponentInParent<DamageDealer>();
                 if (currtargetdd != null)
