@@ -7,15 +7,15 @@ public static partial class Scenes
 {
     public static aiManager.AIRunner AiRunner = aiManager.AIRunner.fixedfrommanager;
 
-    // Called at the end of BuildArena; reuses the players' machine prefabs.
+    // Called at the end of BuildArena; the AI drives a clone of the players' first machine (its d_Materiel is on the machine's root).
     static void AddArenaAi()
     {
         var m = Add<aiManager>(Obj("AIManager"));
         m.aiRunner = AiRunner;
         m.detect = m.aim = m.move = m.shoot = m.aiScript = true;
 
-        var ai = Obj("AI", null, new Vector3(0, 0, 12));
-        ai.transform.rotation = Quaternion.Euler(0, 180, 0);
+        // Off the lines from the spawn spots to the centre, facing out: until it first aims, its shooter lines up on the origin.
+        var ai = Obj("AI", null, new Vector3(40, 0, 40));
         var aim = Add<aiB_Aim>(ai);
         aim.faction = "AI";
         aim.predictive = true;
@@ -27,16 +27,14 @@ public static partial class Scenes
         var move = Add<aiB_Move>(ai);
         move.moveTarget = Obj("MoveTarget", ai.transform).transform;
         Add<aiB_StrafeTarget>(ai).prefdist = 25;
-        var detect = Add<aiB_Detect>(Obj("Detect", ai.transform));
-        detect.layerMask = ShotMask;
 
-        ControlledObj mech = Object.Instantiate(EngineLoop.All<p_playerController>().First().machineWorks
-            .First(w => w.GetComponentInChildren<WeaponSelector>(true).wep[0] is d_wep_Gun), ai.transform);
-        mech.transform.localPosition = Vector3.zero;
-        mech.transform.localRotation = Quaternion.identity;
-        // Its view sits a unit below the sight line, so aiming the view at a unit's feet puts the sight on its body.
-        mech.GetComponent<c_Mech>().droneloc.localPosition = Vector3.down;
+        var mech = Object.Instantiate(EngineLoop.All<p_playerController>().First().machineWorks[0], ai.transform);
+        // Its view sits half a unit below the sight line, so aiming the view at a unit's feet puts the sight on its body.
+        mech.GetComponent<c_Mech>().droneloc.localPosition = Vector3.down / 2;
         shoot.gun = (d_wep_Gun)mech.GetComponentInChildren<WeaponSelector>(true).wep[0];
+        var detect = Add<aiB_Detect>(Obj("Detect", mech.transform, Vector3.up));
+        detect.layerMask = ShotMask;
+        detect.scanrange = 100;
 
         // Bumpers front-left, front-right, back-left, back-right, left, right; layer 2 keeps them out of the AI's own scans.
         move.checkdirs = Obj("CheckDirs", mech.transform).transform;
@@ -51,9 +49,12 @@ public static partial class Scenes
             Add<ai_bumbercheck>(b);
         }
 
-        var bar = Add<ObraRelHealthDisplay>(Obj("HealthBar", mech.GetComponentInChildren<d_Materiel>(true).transform));
+        ai.transform.rotation = Quaternion.Euler(0, 45, 0); // turned once built, as Obj keeps world rotation
+
+        var bar = Add<ObraRelHealthDisplay>(Obj("HealthBar", mech.transform));
         bar.healthDisplayMain = Add<Image>(Obj("Main", bar.transform));
         bar.healthDisplayDelayed = Add<Image>(Obj("Delayed", bar.transform));
+        foreach (var c in EngineLoop.All<CameraPreRender>()) c.displayHealth = true;
 
         var tm = Obj("TerrainManager");
         Add<ColorSchemeSwitcher>(tm).schemeSource = PrefabRoot();

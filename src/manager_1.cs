@@ -139,7 +139,8 @@ public class aiManager : MonoBehaviour
   } else {
    allAIScripts.Remove(addable);
    var temper = asatDictionary[addable];
-   temper.Remove(addable); asatDictionary.Remove(addable);
+   temper.Remove(addable);
+   asatDictionary.Remove(addable);
 
    if(addable is aiB_Detect)
    {
