@@ -56,7 +56,7 @@ public class c_Heli : ControlledObj
 		{
 			HandleShock ();
 		}
-		else
+		else if (!dying)
 		{
 			Move ();
 			RotateSub ();
