@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         // An animation event of the missing clip: function is sent to this object time seconds (at speed 1)
         // after parameter takes value (a trigger's value is true).
-        [System.Serializable]
         public class ClipEvent
         {
             public string parameter;

@@ -7,10 +7,8 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
-        {
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) =>
             Debug.Log("audio: " + clip.name + " at " + position);
-        }
     }
 }
 
@@ -20,11 +18,9 @@ namespace Assets.MultiAudioListener
     {
         public AudioClip AudioClip;
         public bool Loop;
-        [System.NonSerialized] bool playing;
-
-        public bool IsPlaying => playing;
-        public void Play() => playing = true;
-        public void Stop() => playing = false;
+        [field: System.NonSerialized] public bool IsPlaying { get; private set; }
+        public void Play() => IsPlaying = true;
+        public void Stop() => IsPlaying = false;
     }
 
     public class MainMultiAudioListener : MonoBehaviour { }

@@ -43,7 +43,7 @@ namespace UnityEngine
     public static class Cursor
     {
         public static CursorLockMode lockState { get; set; }
-        public static bool visible { private get; set; }
+        public static bool visible { set { } }
     }
 
     public static class Screen

@@ -11,14 +11,11 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        internal Collider c;
-        internal Vector3 p, n;
-        internal float d;
-        public Collider collider => c;
-        public Transform transform { get { var b = c.attachedRigidbody; return b ? b.transform : c.transform; } }
-        public Vector3 point => p;
-        public Vector3 normal => n;
-        public float distance => d;
+        public Collider collider { get; internal set; }
+        public Transform transform { get { var b = collider.attachedRigidbody; return b ? b.transform : collider.transform; } }
+        public Vector3 point { get; internal set; }
+        public Vector3 normal { get; internal set; }
+        public float distance { get; internal set; }
     }
 
     public abstract class Collider : Component
@@ -33,7 +30,6 @@ namespace UnityEngine
         internal bool box => this is BoxCollider;
 
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
-        public Bounds bounds { get { Place(); return new Bounds((lo + hi) / 2, hi - lo); } }
 
         internal void Place()
         {
@@ -192,7 +188,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+        static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         public static Collider[] OverlapSphere(Vector3 p, float radius, int layerMask = -1, QueryTriggerInteraction q = 0) =>
@@ -236,13 +232,13 @@ namespace UnityEngine
             {
                 if (c.Dist(o) <= R)
                 {
-                    if (R > 0) hits.Add(new RaycastHit { c = c, n = -d });
+                    if (R > 0) hits.Add(new RaycastHit { collider = c, normal = -d });
                     continue;
                 }
                 float t = c.Cast(o, d, R, out var n);
-                if (t >= 0 && t <= max) hits.Add(new RaycastHit { c = c, d = t, n = n, p = o + d * t - n * R });
+                if (t >= 0 && t <= max) hits.Add(new RaycastHit { collider = c, distance = t, normal = n, point = o + d * t - n * R });
             }
-            return hits.OrderBy(h => h.d).ToList();
+            return hits.OrderBy(h => h.distance).ToList();
         }
 
         // Whether a and b overlap; n is the way to move a out of b by depth.

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine's renderers, materials, textures, sprites and particle systems (blank placeholders with a name).
+// Stands in for UnityEngine's renderers, materials, textures, sprites and particle systems (names, material copies, play state).
 namespace UnityEngine
 {
     public class Renderer : Component
@@ -40,9 +40,7 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        [System.NonSerialized] bool playing;
-
-        public bool isPlaying => playing;
-        public void Play() => playing = true;
+        [field: System.NonSerialized] public bool isPlaying { get; private set; }
+        public void Play() => isPlaying = true;
     }
 }

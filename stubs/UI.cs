@@ -1,11 +1,10 @@
-// Stands in for UnityEngine.UI, UnityEngine.Events, UIBehaviour and Canvas: plain UI state, button listeners, canvas scaling.
+// Stands in for UnityEngine.UI, UnityEngine.Events and Canvas: plain UI state, button listeners, canvas scaling.
 using System.Collections.Generic;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera }
 
     public sealed class Canvas : Behaviour
     {
@@ -33,17 +32,9 @@ namespace UnityEngine.Events
     }
 }
 
-namespace UnityEngine.EventSystems
-{
-    public abstract class UIBehaviour : MonoBehaviour
-    {
-        protected virtual void OnEnable() { }
-    }
-}
-
 namespace UnityEngine.UI
 {
-    public abstract class Graphic : UIBehaviour
+    public abstract class Graphic : MonoBehaviour
     {
         public Color color = Color.white;
     }
@@ -64,35 +55,31 @@ namespace UnityEngine.UI
         public Texture texture;
     }
 
-    public class Selectable : UIBehaviour { }
-
-    public class Button : Selectable
+    public class Button : MonoBehaviour
     {
         public class ButtonClickedEvent : UnityEvent { }
 
-        [System.NonSerialized] ButtonClickedEvent clicked;
-
-        public ButtonClickedEvent onClick => clicked ??= new ButtonClickedEvent();
+        [field: System.NonSerialized] public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
     }
 
-    public class Toggle : Selectable
+    public class Toggle : MonoBehaviour
     {
         public bool isOn;
     }
 
-    public class Slider : Selectable
+    public class Slider : MonoBehaviour
     {
         public float value;
     }
 
-    public class Scrollbar : Selectable
+    public class Scrollbar : MonoBehaviour
     {
         public float value;
     }
 
-    public class CanvasScaler : UIBehaviour
+    public class CanvasScaler : MonoBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
         public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
 
         public ScaleMode uiScaleMode;
@@ -102,7 +89,7 @@ namespace UnityEngine.UI
         [SerializeField] protected float m_ReferencePixelsPerUnit = 100;
         [System.NonSerialized] Canvas target;
 
-        protected override void OnEnable() => target = GetComponent<Canvas>();
+        protected virtual void OnEnable() => target = GetComponent<Canvas>();
 
         void Update()
         {

@@ -21,7 +21,7 @@ namespace UnityEngine
     public class HideInInspector : Attribute { }
     public class SerializeField : Attribute { }
     public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    public class ContextMenu : Attribute { public readonly string menuItem; public ContextMenu(string itemName) => menuItem = itemName; }
+    public class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
     public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
     public class SelectionBaseAttribute : Attribute { }
     public class RPC : Attribute { }

@@ -26,7 +26,7 @@ namespace UnityEngine
 
         public static void Destroy(Object o) => Destroy(o, 0);
         public static void Destroy(Object o, float t) => EngineLoop.dying.Add((o, Time.time + t));
-        public static void DontDestroyOnLoad(Object o) => ((o as Component)?.gameObject ?? (GameObject)o).transform.root.gameObject.kept = true;
+        public static void DontDestroyOnLoad(Object o) => Root(o).transform.root.gameObject.kept = true;
 
         public static T Instantiate<T>(T original) where T : Object
         {
@@ -81,7 +81,7 @@ namespace UnityEngine
         {
             for (; t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsNotSerialized && (t.Assembly == stubs || !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serial(f.FieldType)))
+                    if (!f.IsDefined(typeof(NonSerializedAttribute)) && (t.Assembly == stubs || !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serial(f.FieldType)))
                         f.SetValue(to, Value(f.GetValue(from), map));
         }
 
@@ -89,7 +89,7 @@ namespace UnityEngine
             t.IsArray ? Serial(t.GetElementType()) :
             t.IsGenericType ? t.GetGenericTypeDefinition() == typeof(List<>) && Serial(t.GetGenericArguments()[0]) :
             t.IsPrimitive || t.IsEnum || t == typeof(string) || t.Assembly == stubs || t.IsSubclassOf(typeof(Object)) ||
-            t.Assembly != typeof(object).Assembly && (t.Attributes & TypeAttributes.Serializable) != 0;
+            t.Assembly != typeof(object).Assembly && t.IsDefined(typeof(SerializableAttribute));
 
         static object Value(object v, Dictionary<Object, Object> map)
         {

@@ -1,9 +1,6 @@
 // Stands in for UnityEngine.LayerMask.
-using System;
-
 namespace UnityEngine
 {
-    [Serializable]
     public struct LayerMask
     {
         int mask;

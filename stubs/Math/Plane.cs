@@ -1,9 +1,6 @@
 // Stands in for UnityEngine.Plane.
-using System;
-
 namespace UnityEngine
 {
-    [Serializable]
     public struct Plane
     {
         public Vector3 normal;

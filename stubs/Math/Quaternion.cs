@@ -3,7 +3,6 @@ using System;
 
 namespace UnityEngine
 {
-    [Serializable]
     public struct Quaternion
     {
         public float x, y, z, w;
@@ -56,9 +55,9 @@ namespace UnityEngine
             return AngleAxis(Vector3.Angle(from, to), axis);
         }
 
-        public static Quaternion LookRotation(Vector3 forward, Vector3 up)
+        public static Quaternion LookRotation(Vector3 forward)
         {
-            Vector3 f = forward.normalized, r = Vector3.Cross(up, f);
+            Vector3 f = forward.normalized, r = Vector3.Cross(Vector3.up, f);
             if (r.sqrMagnitude < 1e-12f) return FromToRotation(Vector3.forward, f);
             r = r.normalized;
             Vector3 u = Vector3.Cross(f, r);
@@ -68,7 +67,6 @@ namespace UnityEngine
             if (u.y > f.z) { float s = (float)Math.Sqrt(1 + u.y - r.x - f.z) * 2; return new Quaternion((u.x + r.y) / s, s / 4, (f.y + u.z) / s, (f.x - r.z) / s); }
             { float s = (float)Math.Sqrt(1 + f.z - r.x - u.y) * 2; return new Quaternion((f.x + r.z) / s, (f.y + u.z) / s, s / 4, (r.y - u.x) / s); }
         }
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
         public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
             a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,

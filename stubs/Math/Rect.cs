@@ -1,9 +1,6 @@
 // Stands in for UnityEngine.Rect.
-using System;
-
 namespace UnityEngine
 {
-    [Serializable]
     public struct Rect
     {
         public float x, y, width, height;
