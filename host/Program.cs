@@ -91,7 +91,7 @@ public static class Program
     static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 
     // An object by name or by the tail of its path; active objects first.
-    static GameObject Find(string path)
+    public static GameObject Find(string path)
     {
         var all = EngineLoop.Roots().SelectMany(r => Tree(r.transform))
             .Where(t => ("/" + Path(t)).EndsWith("/" + path)).Select(t => t.gameObject).ToList();

@@ -36,18 +36,8 @@ public static partial class Scenes
         detect.layerMask = ShotMask;
         detect.scanrange = 100;
 
-        // Bumpers front-left, front-right, back-left, back-right, left, right; layer 2 keeps them out of the AI's own scans.
-        move.checkdirs = Obj("CheckDirs", mech.transform).transform;
-        foreach (var p in new[] { new Vector3(-1.5f, 1, 2.5f), new Vector3(1.5f, 1, 2.5f), new Vector3(-1.5f, 1, -2.5f),
-            new Vector3(1.5f, 1, -2.5f), new Vector3(-2.5f, 1, 0), new Vector3(2.5f, 1, 0) })
-        {
-            var b = Obj("Bumper", move.checkdirs, p);
-            b.layer = 2;
-            var c = Add<SphereCollider>(b);
-            c.isTrigger = true;
-            c.radius = 0.5f;
-            Add<ai_bumbercheck>(b);
-        }
+        move.checkdirs = GBumpers(mech.transform, 1.5f, 2.5f);
+        move.checkdirs.localPosition = Vector3.up;
 
         ai.transform.rotation = Quaternion.Euler(0, 45, 0); // turned once built, as Obj keeps world rotation
 

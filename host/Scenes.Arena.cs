@@ -5,19 +5,16 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 // Scene `arena` (issue 5): game manager, free-for-all rules, players. For reuse by other scenes:
-// BuildPlayer(machines): root "Player" (p_playerController, HUD, cameras) driving a clone of machines[0];
-// BuildGameManager(player): root "GameManager" (Canvas with labels, pause menu, battle log; audio listener), the caller
-// adds the rules (and a spawn manager) under it; BuildSpawnManager(parent): four spots and four easy ones around parent.
+// BuildGameManager(ground): player count, ground of that size, pool, machines, root "Player" (p_playerController, HUD,
+// cameras) and root "GameManager" (Canvas with labels, pause menu, battle log; audio listener), the caller adds the rules
+// (and a spawn manager) under it; BuildSpawnManager(parent, r, easy): four spots at r and four easy ones at easy around parent.
 public static partial class Scenes
 {
     static partial void BuildArena()
     {
-        Add<g_CountOfPlayers>(Obj("CountOfPlayers")).playerCount = 1;
-        Add<BoxCollider>(Obj("Ground", null, new Vector3(0, -0.5f, 0))).size = new Vector3(200, 1, 200);
-        BuildPool();
-        var gm = BuildGameManager(BuildPlayer(BuildMachines()));
+        var gm = BuildGameManager(200);
         Add<r_FreeForAll>(Obj("Rules", gm.transform));
-        BuildSpawnManager(gm.transform);
+        BuildSpawnManager(gm.transform, 30, 8);
         foreach (var (n, x, z) in new[] { ("AmmoBoon", 3f, 0f), ("ArmorBoon", -3f, 0f), ("FuelBoon", 0f, 3f) })
             Object.Instantiate(K(n), new Vector3(x, 0.5f, z), Quaternion.identity);
         AddArenaAi();
@@ -78,8 +75,12 @@ public static partial class Scenes
 
     static void AButton(Transform parent, string name, UnityAction a) => Add<Button>(Obj(name, parent)).onClick.AddListener(a);
 
-    static g_GameManager BuildGameManager(p_playerController player)
+    static g_GameManager BuildGameManager(float ground)
     {
+        Add<g_CountOfPlayers>(Obj("CountOfPlayers")).playerCount = 1;
+        Add<BoxCollider>(Obj("Ground", null, new Vector3(0, -0.5f, 0))).size = new Vector3(ground, 1, ground);
+        BuildPool();
+        var player = BuildPlayer(BuildMachines());
         var gm = Add<g_GameManager>(Obj("GameManager"));
         gm.origPlayerController = player.gameObject;
         var canvas = Add<Canvas>(Obj("Canvas", gm.transform)).transform;
@@ -107,13 +108,12 @@ public static partial class Scenes
         return gm;
     }
 
-    static g_spawnManager BuildSpawnManager(Transform parent)
+    static void BuildSpawnManager(Transform parent, float r, float easy)
     {
         var s = Add<g_spawnManager>(Obj("SpawnManager", parent));
         s.centerspawnText = ALabel("SpawnText", s.transform);
-        s.spawnspots = ASpots(s.transform, "Spot", 30);
-        s.easyspawnspots = ASpots(s.transform, "EasySpot", 8);
-        return s;
+        s.spawnspots = ASpots(s.transform, "Spot", r);
+        s.easyspawnspots = ASpots(s.transform, "EasySpot", easy);
     }
 
     // Four spots around parent at distance r, each facing the centre.

@@ -9,28 +9,21 @@ public static partial class Scenes
     {
         var canvas = Obj("Canvas");
         Add<Canvas>(canvas);
-        Text Label(string name, Transform parent, string text = "")
-        {
-            var t = Add<Text>(Obj(name, parent));
-            t.text = text;
-            return t;
-        }
-
         var mm = Add<g_missionManager>(Obj("MissionManager"));
         mm.cam = Add<Camera>(Obj("EditorCam", null, new Vector3(0, 50, -50)));
-        mm.tilesCountText = Label("TilesText", canvas.transform);
-        mm.biomeText = Label("BiomeText", canvas.transform);
+        mm.tilesCountText = ALabel("TilesText", canvas.transform);
+        mm.biomeText = ALabel("BiomeText", canvas.transform);
         mm.contentList = Obj("ContentList", canvas.transform).transform;
 
         // Entry template: Buttons entry, Add, Remove; Texts label, name, seeds label, count.
         var entry = Obj("TileEntry", mm.contentList);
         Add<Button>(entry);
-        Label("Label", entry.transform, "Tile");
-        Label("Name", entry.transform);
+        ALabel("Label", entry.transform, "Tile");
+        ALabel("Name", entry.transform);
         Add<Button>(Obj("Add", entry.transform));
         Add<Button>(Obj("Remove", entry.transform));
-        Label("SeedsLabel", entry.transform, "Seeds");
-        Label("Count", entry.transform, "0");
+        ALabel("SeedsLabel", entry.transform, "Seeds");
+        ALabel("Count", entry.transform, "0");
         mm.tilePrefabObj = entry;
 
         // Preview tiles, 25 units a side; offsets in tiles.
@@ -52,14 +45,8 @@ public static partial class Scenes
 
         // Machines painted with the biome: base materials sorted by the context menu, schemes per biome below 3.
         mm.enemyRootSpawn = Obj("EnemyRootSpawn").transform;
-        string[] slots = { "Base", "Trim", "Joint", "Armor" };
-        TriColorSchemas Schema(string name, Transform parent)
-        {
-            var s = Add<TriColorSchemas>(Obj(name, parent));
-            var m = slots.Select(n => new Material { name = name + " " + n }).ToArray();
-            (s.basecolor, s.trimcolor, s.jointcolor, s.armorcolor) = (m[0], m[1], m[2], m[3]);
-            return s;
-        }
+        TriColorSchemas Schema(string name, Transform parent) =>
+            MScheme(name, parent, Slots.Select(n => new Material { name = name + " " + n }).ToArray());
         var baseScheme = Schema("Plain", null);
         for (int i = 1; i <= 2; i++)
         {
@@ -67,7 +54,7 @@ public static partial class Scenes
             cs.basescheme = baseScheme;
             cs.meshRoot = Obj("Body", cs.transform).transform;
             Material[] mats = { baseScheme.basecolor, baseScheme.trimcolor, baseScheme.jointcolor, baseScheme.armorcolor };
-            for (int s = 0; s < 4; s++) Add<MeshRenderer>(Obj(slots[s], cs.meshRoot)).sharedMaterial = mats[s];
+            for (int s = 0; s < 4; s++) Add<MeshRenderer>(Obj(Slots[s], cs.meshRoot)).sharedMaterial = mats[s];
             foreach (string n in new[] { "Woodland", "Desert", "Arctic" }) Schema(n, cs.transform);
             cs.GetMeshRenderers();
         }
@@ -89,7 +76,7 @@ public static partial class Scenes
         Add<ColorSchemeSwitcher>(tmObj);
         var tm = Add<g_terrainManager>(tmObj);
         tm.skyboxes = new[] { "Day", "Dusk", "Night" }.Select(n => new Material { name = n }).ToArray();
-        tm.skyboxText = Label("SkyboxText", canvas.transform);
+        tm.skyboxText = ALabel("SkyboxText", canvas.transform);
         tmObj.SetActive(false);
 
         var terrains = Obj("Terrains");

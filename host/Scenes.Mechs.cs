@@ -9,6 +9,7 @@ using UnityEngine;
 public static partial class Scenes
 {
     const int ShotMask = ~(1 << 2 | 1 << 9), GroundMask = ~(1 << 2 | 1 << 8 | 1 << 9);
+    static readonly string[] Slots = { "Base", "Trim", "Joint", "Armor" };
     static Dictionary<string, GameObject> kit;
     static Material[][] paint;
 
@@ -41,8 +42,7 @@ public static partial class Scenes
     {
         if (kit != null && kit["Shell"]) return;
         kit = new Dictionary<string, GameObject>();
-        paint = new[] { "Olive", "Rust", "Navy" }.Select(s => new[] { "Base", "Trim", "Joint", "Armor" }
-            .Select(k => new Material { name = s + k }).ToArray()).ToArray();
+        paint = new[] { "Olive", "Rust", "Navy" }.Select(s => Slots.Select(k => new Material { name = s + k }).ToArray()).ToArray();
         Add<DestructTimer>(MFx("Impact")).destructTimer = 0.5f;
         var heavy = MFx("HeavyBlast");
         var ex = Add<Explosion>(heavy);
@@ -227,17 +227,20 @@ public static partial class Scenes
         return g;
     }
 
+    // A scheme of base, trim, joint and armor materials.
+    static TriColorSchemas MScheme(string name, Transform parent, Material[] m)
+    {
+        var s = Add<TriColorSchemas>(Obj(name, parent));
+        (s.basecolor, s.trimcolor, s.jointcolor, s.armorcolor) = (m[0], m[1], m[2], m[3]);
+        return s;
+    }
+
     static ControlledObj MPaint(c_Mech m, WeaponSelector w, params Weapon[] weps)
     {
         w.wep = weps;
         var cs = Add<ColorSchemes>(Obj("Paint", m.transform));
         cs.meshRoot = m.transform;
-        var s = new TriColorSchemas[paint.Length];
-        for (int i = 0; i < s.Length; i++)
-        {
-            s[i] = Add<TriColorSchemas>(Obj("Scheme" + i, cs.transform));
-            (s[i].basecolor, s[i].trimcolor, s[i].jointcolor, s[i].armorcolor) = (paint[i][0], paint[i][1], paint[i][2], paint[i][3]);
-        }
+        var s = paint.Select((p, i) => MScheme("Scheme" + i, cs.transform, p)).ToArray();
         cs.basescheme = s[0];
         cs.GetMeshRenderers();
         cs.altschemes = s;
@@ -302,16 +305,22 @@ public static partial class Scenes
         return MPaint(m, w, saiga, groza, b, c);
     }
 
-    static GameObject MShield(string n, Transform parent, Vector3 pos, Vector3 size)
+    // A part that takes hits apart from its machine.
+    static d_Materiel MSub(GameObject go)
     {
-        var go = MPart(n, parent, pos, size, 3);
         go.layer = 8;
         Add<BoxCollider>(go);
         Add<buckstop>(go);
         var d = Add<d_Materiel>(go);
         d.subobj = true;
         d.rootObj = go;
-        d.bulletstokill = 150;
+        return d;
+    }
+
+    static GameObject MShield(string n, Transform parent, Vector3 pos, Vector3 size)
+    {
+        var go = MPart(n, parent, pos, size, 3);
+        MSub(go).bulletstokill = 150;
         return go;
     }
 

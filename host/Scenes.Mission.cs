@@ -8,10 +8,7 @@ public static partial class Scenes
 {
     static partial void BuildMission()
     {
-        Add<g_CountOfPlayers>(Obj("CountOfPlayers")).playerCount = 1;
-        Add<BoxCollider>(Obj("Ground", null, new Vector3(0, -0.5f, 0))).size = new Vector3(300, 1, 300);
-        BuildPool();
-        var gm = BuildGameManager(BuildPlayer(BuildMachines()));
+        var gm = BuildGameManager(300);
         var canvas = gm.GetComponentInChildren<Canvas>(true).transform;
         var r = Add<r_Mission>(Obj("Rules", gm.transform));
         r.missionObjective = "Sink the fleet, hold the outpost";
@@ -25,10 +22,7 @@ public static partial class Scenes
         var bomber = Add<moveBomber>(Obj("Bomber", gm.transform, new Vector3(0, 4, -50)));
         bomber.speed = 20;
         bomber.travelrange = 0;
-        var sm = Add<g_spawnManager>(Obj("SpawnManager", bomber.transform));
-        sm.centerspawnText = ALabel("SpawnText", sm.transform);
-        sm.spawnspots = ASpots(sm.transform, "Spot", 2);
-        sm.easyspawnspots = ASpots(sm.transform, "EasySpot", 2);
+        BuildSpawnManager(bomber.transform, 2, 2);
         var crate = Obj("Crate", null, new Vector3(0, 4, -46));
         Add<BoxCollider>(crate);
         Add<Rigidbody>(crate).drag = 1;
@@ -183,14 +177,8 @@ public static partial class Scenes
         hc.size = new Vector3(6, 3, 20);
         hc.center = Vector3.up * 1.5f;
         Add<d_Materiel>(hull).scoreable = true;
-        var engine = Obj("Engine", s.transform, new Vector3(0, 3.5f, -8));
-        engine.layer = 8;
-        Add<BoxCollider>(engine);
-        Add<buckstop>(engine);
-        var em = Add<d_Materiel>(engine);
-        em.subobj = true;
+        var em = MSub(Obj("Engine", s.transform, new Vector3(0, 3.5f, -8)));
         em.subObjectType = d_Materiel.SubObjectType.engine;
-        em.rootObj = engine;
         em.smokin = Obj("EngineSmoke", s.transform, new Vector3(0, 4, -8));
         s.mainrot = Obj("MainGun", s.transform, new Vector3(0, 3.5f, 4)).transform;
         s.subrot = s.camMount = Obj("Barrel", s.mainrot).transform;

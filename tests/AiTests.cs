@@ -3,21 +3,15 @@ using UnityEngine;
 using Xunit;
 
 // Issue 6 in scene `arena`: the AI mech and aiManager, health bars, colour schemes, terrain and skybox cycling.
-public class AiTests
+public class AiTests : TestHost
 {
-    static T One<T>() where T : Component => EngineLoop.All<T>().First(c => c.gameObject.activeInHierarchy);
-    static p_playerController P(int n) => EngineLoop.All<p_playerController>().First(p => p.myint == n);
     static aiManager M => aiManager.AImanager;
 
-    // One player, time running and the same random rolls whatever ran before.
-    static void Load(aiManager.AIRunner mode = aiManager.AIRunner.fixedfrommanager)
+    static void Arena(aiManager.AIRunner mode = aiManager.AIRunner.fixedfrommanager)
     {
         Scenes.AiRunner = mode;
-        Random.InitState(0);
-        Time.timeScale = 1;
-        Program.Run("load arena");
+        Load("arena");
         Scenes.AiRunner = aiManager.AIRunner.fixedfrommanager;
-        g_GameManager.gm.SwitchLPC(1);
         Place(One<aiB_Aim>().co, 0, 12, true);
     }
 
@@ -34,8 +28,8 @@ public class AiTests
     {
         foreach (aiManager.AIRunner mode in System.Enum.GetValues(typeof(aiManager.AIRunner)))
         {
-            Load(mode);
-            Program.Run("run 120");
+            Arena(mode);
+            Run("run 120");
             var d = One<aiB_Detect>();
             Assert.Equal(mode == aiManager.AIRunner.fixedself, d.runself);
             Assert.Equal(mode != aiManager.AIRunner.nullAI, d.targetedMateriel != null);
@@ -48,7 +42,7 @@ public class AiTests
     [Fact]
     public void ScriptsUnregisterAndRegisterAgain()
     {
-        Load();
+        Arena();
         var lists = new[] { M.detectors, M.aiScripts, M.aimers, M.movers, M.helis, M.FCSs, M.shooters };
         foreach (var b in One<aiB_Aim>().GetComponentsInChildren<MonoBehaviour>().Where(b => b is IAIAddable).ToList())
         {
@@ -67,13 +61,13 @@ public class AiTests
     [Fact]
     public void AiMechFightsAndRespawns()
     {
-        Load();
+        Arena();
         var s = One<aiB_Shoot>();
         Place(P(1).co, 1.5f, 9.5f);
-        Program.Run("run 2");
+        Run("run 2");
         Assert.Equal(new[] { true, false }, One<aiB_Move>().dirchecks.Take(2));
         Place(P(1).co, 0, -8);
-        string o = Program.Run("run 300");
+        string o = Run("run 300");
         Assert.Contains("Record/Damager: AI>", o);
         Assert.Contains(">Player1", o);
         Assert.True(P(1).materiel.hull < 100);
@@ -81,9 +75,9 @@ public class AiTests
         Assert.NotEqual(12, s.co.transform.position.z, 0);
         Assert.Same(s.gun, s.co.GetComponentInChildren<WeaponSelector>().selectedWep);
         s.co.GetComponent<d_Materiel>().InstaKill();
-        Program.Run("run 240");
+        Run("run 240");
         Assert.True(s.co.dead);
-        Program.Run("run 20");
+        Run("run 20");
         Assert.False(s.co.dead);
     }
 
@@ -91,11 +85,11 @@ public class AiTests
     [Fact]
     public void DetectsNearestEnemyByFaction()
     {
-        Load(aiManager.AIRunner.nullAI);
-        Program.Run("key P\ntap Alpha2\nup P");
+        Arena(aiManager.AIRunner.nullAI);
+        Run("key P\ntap Alpha2\nup P");
         Place(P(1).co, 0, -20);
         Place(P(2).co, 5, 5);
-        Program.Run("run 1");
+        Run("run 1");
         var d = One<aiB_Detect>();
         d.TargetAcquisitions(d.transform);
         Assert.Same(P(2).materiel, d.targetedMateriel);
@@ -109,7 +103,7 @@ public class AiTests
     [Fact]
     public void PredictiveAimLeads()
     {
-        Load(aiManager.AIRunner.nullAI);
+        Arena(aiManager.AIRunner.nullAI);
         var a = One<aiB_Aim>();
         var t = a.aimTarget = new GameObject("Target").transform;
         t.position = new Vector3(0, 1, -18);
@@ -125,7 +119,7 @@ public class AiTests
     [Fact]
     public void BurstTiming()
     {
-        Load(aiManager.AIRunner.nullAI);
+        Arena(aiManager.AIRunner.nullAI);
         var s = One<aiB_Shoot>();
         s.gun.currAmmo = 0;
         s.enemyinsights = true;
@@ -137,16 +131,16 @@ public class AiTests
     [Fact]
     public void BlindAndRecover()
     {
-        Load();
+        Arena();
         var s = One<aiB_Shoot>();
         var a = One<aiB_Aim>();
-        Program.Run("run 10");
+        Run("run 10");
         s.Blinded(0.5f);
         Assert.False(a.enabled);
         Assert.DoesNotContain(a, M.aimers);
-        Program.Run("run 30");
+        Run("run 30");
         Assert.True(s.recovering && !s.blinded && !a.enabled);
-        Program.Run("run 50");
+        Run("run 50");
         Assert.False(s.recovering);
         Assert.True(a.enabled);
         Assert.Contains(a, M.aimers);
@@ -156,17 +150,17 @@ public class AiTests
     [Fact]
     public void HealthBars()
     {
-        Load(aiManager.AIRunner.nullAI);
+        Arena(aiManager.AIRunner.nullAI);
         Place(P(1).co, 0, -8);
-        Program.Run("run 2");
+        Run("run 2");
         var bar = P(1).GetComponentInChildren<CameraPreRender>().healthBars.Single();
         Assert.True(bar.gameObject.activeSelf);
         Assert.Equal(4, EngineLoop.All<CameraPreRender>().Count(c => c.healthBars.Count == 1));
         One<aiB_Aim>().materiel.materielTakeDirectDamage(50);
-        Program.Run("run 50");
+        Run("run 50");
         Assert.Equal(0.5f, bar.healthDisplayMain.fillAmount, 3);
         Assert.Equal(0.95f, bar.healthDisplayDelayed.fillAmount, 3);
-        Program.Run("pad 1 Back\npad 1 Y\nrun 1\npad 1 Y up\npad 1 Back up\nrun 1");
+        Run("pad 1 Back\n" + Tap("Y") + "pad 1 Back up\nrun 1");
         Assert.False(bar.gameObject.activeSelf);
     }
 
@@ -174,16 +168,16 @@ public class AiTests
     [Fact]
     public void BarHiddenOffScreenAndWhenDead()
     {
-        Load(aiManager.AIRunner.nullAI);
+        Arena(aiManager.AIRunner.nullAI);
         var bar = P(1).GetComponentInChildren<CameraPreRender>().healthBars.Single();
         Place(P(1).co, 0, -8, true);
-        Program.Run("run 2");
+        Run("run 2");
         Assert.False(bar.gameObject.activeSelf);
         Place(P(1).co, 0, -8);
-        Program.Run("run 2");
+        Run("run 2");
         Assert.True(bar.gameObject.activeSelf);
         One<aiB_Aim>().materiel.InstaKill();
-        Program.Run("run 2");
+        Run("run 2");
         Assert.False(bar.gameObject.activeSelf);
     }
 
@@ -191,17 +185,17 @@ public class AiTests
     [Fact]
     public void ColourSchemes()
     {
-        Load();
+        Arena();
         var cs = P(1).colorSchema;
-        Program.Run("menu Player/Striker(Clone)/Paint ColorSchemes GetMeshRenders");
+        Run("menu Player/Striker(Clone)/Paint ColorSchemes GetMeshRenders");
         Assert.Equal(3, cs.altschemes.Length);
         Assert.NotEmpty(cs.basecolor);
-        Program.Run("pad 1 Back\npad 1 RightBumper\nrun 1\npad 1 RightBumper up\nrun 1");
+        Run("pad 1 Back\n" + Tap("RightBumper") + "run 1");
         Assert.Equal(1, cs.currcolor);
         Assert.Equal("RustBase", cs.basecolor[0].sharedMaterial.name);
-        Program.Run("pad 1 LeftBumper\nrun 2\npad 1 LeftBumper up\npad 1 Back up");
+        Run("pad 1 LeftBumper\nrun 2\npad 1 LeftBumper up\npad 1 Back up");
         Assert.Equal(2, cs.currcolor);
-        Program.Run("send TerrainManager ColorSchemeSwitcher SetMachineColors 1");
+        Run("send TerrainManager ColorSchemeSwitcher SetMachineColors 1");
         Assert.All(P(1).machineWorks.Select(w => w.GetComponentInChildren<ColorSchemes>(true)), c => Assert.Equal("RustTrim", c.trimcolor[0].sharedMaterial.name));
     }
 
@@ -209,12 +203,12 @@ public class AiTests
     [Fact]
     public void TerrainAndSkyboxCycle()
     {
-        Load();
-        string o = Program.Run("key Tab\ntap T\ntap S");
+        Arena();
+        string o = Run("key Tab\ntap T\ntap S");
         Assert.Contains("TerrainManager/TerrainText: Desert", o);
         Assert.Contains("TerrainManager/SkyboxText: Night", o);
         Assert.Equal("Night", RenderSettings.skybox.name);
-        o = Program.Run("tap T\ntap S\nup Tab");
+        o = Run("tap T\ntap S\nup Tab");
         Assert.Contains("TerrainManager/TerrainText: Snow", o);
         Assert.Contains("TerrainManager/SkyboxText: Day", o);
         var t = One<g_terrainManager>().terrains;

@@ -2,27 +2,10 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class ArenaTests
+public class ArenaTests : TestHost
 {
-    // Loads the arena fresh (one local player, time running) and runs commands after two frames.
-    static string Arena(string commands = "")
-    {
-        Time.timeScale = 1;
-        Random.InitState(0);
-        Cursor.lockState = CursorLockMode.None;
-        if (g_CountOfPlayers.playerCounter) g_CountOfPlayers.playerCounter.playerCount = 1;
-        return Program.Run("load arena\nrun 2\n" + commands);
-    }
-
-    static p_playerController P(int n) => g_GameManager.gm.playerControllers[n - 1];
-
-    // Puts player n's machine d metres in front of player 1's.
-    static void InFront(int n, float d)
-    {
-        Transform a = P(1).co.transform, b = P(n).co.transform;
-        b.position = a.position + a.forward * d;
-        b.rotation = a.rotation;
-    }
+    // Loads the arena fresh and runs commands after two frames.
+    static string Arena(string commands = "") => Load("arena", "run 2\n" + commands);
 
     // Battle log rows as "damager> damage >target".
     static string[] Log()
@@ -35,7 +18,7 @@ public class ArenaTests
     public void PlayerCountKeysSplitTheScreen()
     {
         Assert.Contains("GameManager/Canvas/Labels/Players: Players set at 1", Arena());
-        Assert.Contains("Players set at 3", Program.Run("key P\ntap Alpha3\nup P"));
+        Assert.Contains("Players set at 3", Run("key P\ntap Alpha3\nup P"));
         Assert.True(P(3).gameObject.activeSelf);
         Assert.False(P(4).gameObject.activeSelf);
         Assert.Equal(new Rect(0, 0.45f, 1, 0.45f), P(1).GetComponentInChildren<Camera>().rect);
@@ -45,21 +28,21 @@ public class ArenaTests
     [Fact] // J3
     public void EscapeAndPadStartPauseAndStopLoopingAudio()
     {
-        Arena("send GameManager g_GameManager CursorOughtBeLocked true\npad 1 DPadRight\nrun 1\npad 1 DPadRight up\npad 1 RightBumper\nrun 3");
+        Arena("send GameManager g_GameManager CursorOughtBeLocked true\n" + Tap("DPadRight") + "pad 1 RightBumper\nrun 3");
         var gun = (d_wep_Gun)P(1).co.GetComponentInChildren<WeaponSelector>().selectedWep;
         var audio = gun.GetComponent<Assets.MultiAudioListener.MultiAudioSource>();
         Assert.True(gun.loopaudio && audio.IsPlaying);
-        Program.Run("tap Escape");
+        Run("tap Escape");
         Assert.Equal(0, Time.timeScale);
         Assert.True(g_GameManager.gm.gamemanagerUI.activeInHierarchy);
         Assert.False(audio.IsPlaying);
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
-        Program.Run("pad 1 B\nrun 1\npad 1 B up");
+        Run(Tap("B"));
         Assert.Equal(1, Time.timeScale);
         Assert.False(g_GameManager.gm.gamemanagerUI.activeInHierarchy);
         Assert.True(audio.IsPlaying);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
-        Program.Run("pad 1 RightBumper up\npad 1 Start\nrun 1\npad 1 Start up");
+        Run("pad 1 RightBumper up\n" + Tap("Start"));
         Assert.True(g_GameManager.gm.paused);
     }
 
@@ -71,7 +54,7 @@ public class ArenaTests
         Assert.Contains("GameManager/Canvas/Labels/Damage: Damage Level set to x1.5", o);
         Assert.Contains("GameManager/Canvas/Labels/Speed: Speed Limit set to x1.5", o);
         Assert.Equal(1.05f, Time.timeScale);
-        o = Program.Run("key T\ntap R\nup T\nkey D\ntap Minus\ntap Minus\nup D");
+        o = Run("key T\ntap R\nup T\nkey D\ntap Minus\ntap Minus\nup D");
         Assert.Contains("Timescale set to 1", o);
         Assert.Contains("Damage Level set to x0.5", o);
     }
@@ -83,11 +66,11 @@ public class ArenaTests
         Assert.Contains("Fuel Use Disabled", o);
         Assert.False(P(1).UIandCam.fuelText.gameObject.activeInHierarchy);
         Assert.Equal(100, P(1).co.fuel);
-        o = Program.Run("key F\ntap R\ntap Equals\nup F\nrun 50");
+        o = Run("key F\ntap R\ntap Equals\nup F\nrun 50");
         Assert.Contains("GameManager/Canvas/Labels/FuelUse: Fuel Use set to x1.1/s", o);
         Assert.Contains("Player/UI/HUD/Cockpit/Fuel: Fuel:99", o);
-        Assert.InRange(P(1).co.fuel, 98.7f, 99);
-        Assert.Contains("Fuel Use Disabled", Program.Run("key F\ntap O\nup F"));
+        Assert.Equal(98.9, P(1).co.fuel, 1);
+        Assert.Contains("Fuel Use Disabled", Run("key F\ntap O\nup F"));
     }
 
     [Fact] // J8, J9
@@ -96,27 +79,20 @@ public class ArenaTests
         string o = Arena("key B\ntap Equals\nup B\nkey K\ntap Alpha1\nup K\nkey R\ntap Alpha1\nup R");
         Assert.Contains("GameManager/Canvas/Labels/PlayerHull: PlayerHullMod set to x1.5", o);
         Assert.Contains("Player/UI/HUD/Hull: Hull:150/100", o);
-        Assert.Contains("NonPlayerHullMod set to SuddenDeath", Program.Run("key N\ntap Minus\ntap Minus\nup N"));
-        Assert.Contains("Player/UI/HUD/Hull: Hull:125/100", Program.Run("key H\ntap Minus\nup H"));
-        Assert.Contains("Player/UI/HUD/Hull: Hull:150/100", Program.Run("key H\ntap Equals\ntap Equals\nup H"));
-        Program.Run("key H\ntap Minus\ntap Minus\ntap R\nup H");
+        Assert.Contains("NonPlayerHullMod set to SuddenDeath", Run("key N\ntap Minus\ntap Minus\nup N"));
+        Assert.Contains("Player/UI/HUD/Hull: Hull:125/100", Run("key H\ntap Minus\nup H"));
+        Assert.Contains("Player/UI/HUD/Hull: Hull:150/100", Run("key H\ntap Equals\ntap Equals\nup H"));
+        Run("key H\ntap Minus\ntap Minus\ntap R\nup H");
         Assert.Equal(150, P(1).materiel.hull);
     }
 
-    [Fact] // J10, J11
-    public void MeleeInstakillKillAndRespawnKeys()
+    [Fact] // J10
+    public void MeleeInstakillKey()
     {
         Assert.Contains("GameManager/Canvas/Labels/Melee: MeleeInstakill", Arena("tap M"));
         Hit(P(2), P(1), d_antiMateriel.projType.knife);
         Assert.True(P(1).materiel.dead);
-        Assert.Contains("Normal Melee", Program.Run("tap M"));
-
-        string o = Arena("key K\ntap Alpha1\nup K");
-        Assert.True(P(1).co.dead);
-        Assert.Contains("Player/UI/HUD/Score: K:0/D:1", o);
-        Program.Run("key R\ntap Alpha1\nup R");
-        Assert.False(P(1).co.dead);
-        Assert.True(P(1).UIandCam.cockpitCanvas.activeSelf);
+        Assert.Contains("Normal Melee", Run("tap M"));
     }
 
     [Fact] // J12
@@ -124,13 +100,12 @@ public class ArenaTests
     {
         Arena("key P\ntap Alpha2\nup P");
         InFront(2, 8);
-        string o = Program.Run("pad 1 RightBumper\nrun 2\npad 1 RightBumper up\nrun 10\npad 1 DPadRight\nrun 1\npad 1 DPadRight up\n"
-            + "pad 1 RightBumper\nrun 2\npad 1 RightBumper up\nrun 10");
+        string o = Run("pad 1 RightBumper\nrun 2\npad 1 RightBumper up\nrun 10\n" + Tap("DPadRight") + "pad 1 RightBumper\nrun 2\npad 1 RightBumper up\nrun 10");
         string[] mine = Log().Where(l => l.StartsWith("Player1>")).ToArray();
         Assert.Matches(@"^Player1> \d+d-\d+pellet >Player2$", mine[0]);
         Assert.Equal("Player1> 2d 1bullet >Player2", mine[1]);
         Assert.Contains("GameManager/Canvas/BattleLog/Content/Record/Target: >Player2", o);
-        Program.Run("click ResetLog\nsend GameManager g_GameManager BattleLogToTop true");
+        Run("click ResetLog\nsend GameManager g_GameManager BattleLogToTop true");
         Assert.Null(g_GameManager.gm.damagerecordObj.GetComponentInChildren<UnityEngine.UI.Text>().text);
         Assert.Equal(0, g_GameManager.gm.scrollball.value);
     }
@@ -140,12 +115,12 @@ public class ArenaTests
     {
         Arena("tap Escape");
         var old = g_GameManager.gm;
-        Program.Run("click Restart\nrun 2");
+        Run("click Restart\nrun 2");
         Assert.NotSame(old, g_GameManager.gm);
         Assert.Equal(1, Time.timeScale);
         Assert.Single(EngineLoop.All<g_CountOfPlayers>());
         Assert.Same(g_GameManager.gm, EngineLoop.All<g_GameManager>().Single());
-        Program.Run("click BackToMain\nrun 5");
+        Run("click BackToMain\nrun 5");
         Assert.Empty(EngineLoop.All<g_GameManager>());
         Assert.Single(EngineLoop.All<g_GUIroot>());
     }
@@ -155,37 +130,43 @@ public class ArenaTests
     {
         Arena("send GameManager g_GameManager CursorOughtBeLocked true\nrun 1");
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
-        Program.Run("send Player p_playerController SetController 5\nkey W\nrun 20\nup W");
+        Run("send Player p_playerController SetController 5\nkey W\nrun 20\nup W");
         Assert.Equal(1, P(1).co.lsy);
         Assert.True(P(1).mechMover.trueVeloLocal.z > 1);
-        Program.Run("send Player p_playerController SetController 3\npad 3 LeftStickX -1\nrun 2\npad 3 LeftStickX 0");
+        Run("send Player p_playerController SetController 3\npad 3 LeftStickX -1\nrun 2\npad 3 LeftStickX 0");
         Assert.Equal(-1, P(1).co.lsx);
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
     }
 
-    [Fact] // J15
-    public void FreeForAllFactionsSpawnSpotsAndCenterToggle()
+    [Fact] // J11, J15
+    public void FreeForAllFactionsSpawnSpotsKillAndRespawnKeys()
     {
         Arena();
         Assert.Equal(new[] { "Player1", "Player2", "Player3", "Player4" }, g_GameManager.gm.playerControllers.Select(p => p.faction));
         var spots = g_GameManager.gm.spawnmanager.spawnspots.Select(s => s.position).ToList();
         Assert.Equal(4, g_GameManager.gm.playerControllers.Select(p => spots.IndexOf(p.transform.position)).Where(i => i >= 0).Distinct().Count());
-        Assert.Contains("GameManager/SpawnManager/SpawnText: Spawn in Center", Program.Run("tap C\nkey K\ntap Alpha1\nup K\nkey R\ntap Alpha1\nup R"));
+        string o = Run("tap C\nkey K\ntap Alpha1\nup K");
+        Assert.Contains("GameManager/SpawnManager/SpawnText: Spawn in Center", o);
+        Assert.Contains("Player/UI/HUD/Score: K:0/D:1", o);
+        Assert.True(P(1).co.dead);
+        Run("key R\ntap Alpha1\nup R");
+        Assert.False(P(1).co.dead);
+        Assert.True(P(1).UIandCam.cockpitCanvas.activeSelf);
         Assert.Contains(g_GameManager.gm.spawnmanager.easyspawnspots, s => (s.position - P(1).co.transform.position).magnitude < 0.01f);
     }
 
     [Fact] // J28
     public void BoonsGiveAmmoArmorAndFuel()
     {
-        Arena("pad 1 RightBumper\nrun 1\npad 1 RightBumper up\nkey H\ntap Minus\nup H\nkey F\ntap R\nup F\nrun 20");
+        Arena(Tap("RightBumper") + "key H\ntap Minus\nup H\nkey F\ntap R\nup F\nrun 20");
         Vector3 at = P(1).co.transform.position + Vector3.up * 0.5f;
         float fuel = P(1).co.fuel;
         foreach (var b in EngineLoop.All<p_Boon>().Where(b => b.gameObject.activeInHierarchy).ToList()) b.transform.position = at;
-        string o = Program.Run("run 2");
+        string o = Run("run 2");
         Assert.Contains("Player/UI/HUD/Hull: Hull:100/100", o);
         Assert.Contains("Player/UI/HUD/Cockpit/Weapon: Saiga:5/6", o);
         Assert.True(P(1).co.fuel > fuel + 49);
-        Assert.Empty(EngineLoop.All<p_Boon>().Where(b => b.gameObject.activeInHierarchy));
+        Assert.DoesNotContain(EngineLoop.All<p_Boon>(), b => b.gameObject.activeInHierarchy);
     }
 
     [Fact] // J33
@@ -194,12 +175,12 @@ public class ArenaTests
         Arena("key P\ntap Alpha3\nup P");
         InFront(2, 10);
         InFront(3, 20);
-        Assert.Matches(@"Player/UI/HUD/Cockpit/Distance: 9\.\d+m", Program.Run("run 2"));
+        Assert.Matches(@"Player/UI/HUD/Cockpit/Distance: 9\.\d+m", Run("run 2"));
         Assert.Equal(Color.red, P(1).UIandCam.crosshair.color);
         P(2).faction = P(1).faction; // an ally in front of an enemy
-        Program.Run("run 2");
+        Run("run 2");
         Assert.Equal(Color.green, P(1).UIandCam.crosshair.color);
-        Program.Run("pad 1 LeftTrigger 1\nrun 2");
+        Run("pad 1 LeftTrigger 1\nrun 2");
         Assert.Equal(15, P(1).GetComponentInChildren<Camera>().fieldOfView);
     }
 

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class EditorTests
+public class EditorTests : TestHost
 {
     const string Mm = "send MissionManager g_missionManager ";
 
@@ -23,14 +23,14 @@ public class EditorTests
     [Fact]
     public void EditorFramesSeedsAndGenerates()
     {
-        string o = Program.Run("load editor\nrun 1");
+        string o = Load("editor", "run 1");
         Assert.Contains("Canvas/TilesText: tiles: 10x10z", o);
         Assert.Contains("Canvas/BiomeText: Temperate", o);
         Assert.Contains("Canvas/SkyboxText: Day", o);
         Assert.Equal(new[] { "Plains", "Forest", "Hills", "Fortress" }, EngineLoop.All<TileButtonResponder>().Select(r => r.GetComponentsInChildren<Text>()[1].text));
         Camera cam = EngineLoop.All<g_missionManager>().Single().cam;
 
-        o = Program.Run("click TileEntry(Clone)/Add\n" + Size(2, 2) + Mm + "SetSkybox 2\n" + Mm + "SetBiome 1");
+        o = Run("click TileEntry(Clone)/Add\n" + Size(2, 2) + Mm + "SetSkybox 2\n" + Mm + "SetBiome 1");
         TerrainTile plains = Entry("Plains").tile;
         Assert.True(plains.gameObject.activeSelf);
         Assert.Equal(plains.camLoc, cam.transform.parent);
@@ -40,7 +40,7 @@ public class EditorTests
         Assert.Equal("Night", RenderSettings.skybox.name);
         Assert.Contains("Canvas/BiomeText: Desert", o);
 
-        Program.Run(Mm + "GenerateTerrain\nrun 10");
+        Run(Mm + "GenerateTerrain\nrun 10");
         Assert.Equal(4, Built().Count(t => t.name == "Plains(Clone)"));
         Assert.False(plains.gameObject.activeSelf);
         Assert.Equal("terrainCamLoc", cam.transform.parent.name);
@@ -51,7 +51,7 @@ public class EditorTests
     [Fact]
     public void SeedCountsStayBetweenZeroAndSingleUseCap()
     {
-        Program.Run("load editor\nrun 1");
+        Load("editor", "run 1");
         Press("Fortress", 1, 3);
         Press("Hills", 1, 2);
         Press("Hills", 2, 3);
@@ -64,11 +64,11 @@ public class EditorTests
     {
         for (int seed = 0; seed < 6; seed++)
         {
+            Load("editor", "run 1\n" + Size(3, 1));
             Random.InitState(seed);
-            Program.Run("load editor\nrun 1\n" + Size(3, 1));
             Press("Hills", 1);
             Press("Forest", 1);
-            Program.Run(Mm + "GenerateTerrain\nrun 1");
+            Run(Mm + "GenerateTerrain\nrun 1");
             var built = Built();
             Assert.Equal(new[] { "Forest(Clone)", "Hills(Clone)" }, built.Select(t => t.name).OrderBy(n => n));
             Assert.True(built.Single(t => t.name == "Hills(Clone)").transform.position.x < 50);
@@ -79,20 +79,20 @@ public class EditorTests
     [Fact]
     public void CreatorRegeneratesAndRepaints()
     {
-        Program.Run("load editor\nrun 1\n" + Size(2, 2));
+        Load("editor", "run 1\n" + Size(2, 2));
         Press("Forest", 1);
-        Program.Run(Mm + "GenerateTerrain\nrun 1");
+        Run(Mm + "GenerateTerrain\nrun 1");
         var first = Built();
-        Program.Run("tap R\nrun 1");
+        Run("tap R\nrun 1");
         Assert.All(first, t => Assert.True(t == null));
         Assert.Equal(4, Built().Length);
 
-        Program.Run("send TerrainCreator TerrainCreator SwitchPaintEnviron");
+        Run("send TerrainCreator TerrainCreator SwitchPaintEnviron");
         SplatPrototype[] splats = EngineLoop.All<Terrain>().First().terrainData.splatPrototypes;
         Assert.Equal("Desert Rock", splats[1].texture.name);
         Assert.Equal(new Vector2(15, 15), splats[1].tileSize);
         Assert.All(EngineLoop.All<ColorSchemes>(), c => Assert.Equal("Desert Trim", c.trimcolor[0].sharedMaterial.name));
-        Program.Run("send TerrainCreator TerrainCreator SetPaintEnviron 3");
+        Run("send TerrainCreator TerrainCreator SetPaintEnviron 3");
         Assert.Equal("Volcanic Grass", EngineLoop.All<Terrain>().Last().terrainData.splatPrototypes[0].texture.name);
         Assert.Equal("Desert Base", EngineLoop.All<ColorSchemes>().First().basecolor[0].sharedMaterial.name);
     }
@@ -101,18 +101,18 @@ public class EditorTests
     [Fact]
     public void SpaceSwapsLayersAndRotateTurnsTerrain()
     {
-        Program.Run("load editor\nrun 1");
+        Load("editor", "run 1");
         TerrainData d = EngineLoop.All<RotateTerrain>().Single().selectedTerrain.terrainData;
-        Program.Run("key Space\nrun 1");
+        Run("key Space\nrun 1");
         Assert.Equal(0f, d.alphamaps[1, 3, 1]);
         Assert.Equal(1f, d.alphamaps[1, 3, 2]);
-        Program.Run("up Space\nrun 1");
+        Run("up Space\nrun 1");
         Assert.Equal(1f, d.alphamaps[1, 3, 1]);
         Assert.Equal(0f, d.alphamaps[1, 3, 2]);
 
         var (h, a, det) = ((float[,])d.heights.Clone(), (float[,,])d.alphamaps.Clone(), (int[,])d.detailLayers[0].Clone());
         const string rotate = "menu TerrainA RotateTerrain Rotate Terrain 90 Deg\n";
-        Program.Run(rotate);
+        Run(rotate);
         Assert.Equal(h[0, 0], d.heights[4, 0]);
         Assert.Equal(h[1, 3], d.heights[1, 1]);
         Assert.Equal(a[1, 3, 1], d.alphamaps[0, 1, 1]);
@@ -121,7 +121,7 @@ public class EditorTests
         Assert.Equal(0.3f, tree.x, 4);
         Assert.Equal(0.2f, tree.z, 4);
         Assert.Equal(d.GetInterpolatedHeight(0.3f, 0.2f) / 20, tree.y, 4);
-        Program.Run(rotate + rotate + rotate);
+        Run(rotate + rotate + rotate);
         Assert.Equal(h, d.heights);
         Assert.Equal(a, d.alphamaps);
         Assert.Equal(det, d.detailLayers[0]);

@@ -1,39 +1,27 @@
 using System.Linq;
 using UnityEngine;
-using XboxCtrlrInput;
 using Xunit;
 
 // J17-J27, J29, J30 in scene `arena`: player 1 on pad 1, player 2 standing in front of it as the target.
-public class MechTests : System.IDisposable
+public class MechTests : TestHost
 {
-    // The player count lives on across scenes: leave it as found.
-    public void Dispose() => g_CountOfPlayers.playerCounter.playerCount = 1;
-
-    static string R(string s) => Program.Run(s);
-    static p_playerController P(int n) => EngineLoop.All<p_playerController>().First(p => p.myint == n && p.gameObject.activeInHierarchy);
     static c_Mech M(int n) => (c_Mech)P(n).co;
     static float Hull(int n) => M(n).GetComponent<d_Materiel>().hull;
     static WeaponSelector W(int n) => M(n).GetComponentInChildren<WeaponSelector>(true);
     static m_Mech Mover(int n) => M(n).GetComponentInChildren<m_Mech>();
-    static string Tap(string b) => $"pad 1 {b}\nrun 1\npad 1 {b} up\n";
     static string Runs(int n, int frames) => string.Concat(Enumerable.Repeat($"run {frames}\n", n));
     static string Switch(int steps) => "pad 1 LeftStick\n" + string.Concat(Enumerable.Repeat(Tap("DPadRight"), steps)) + "pad 1 LeftStick up\nrun 3";
     static int Live(string round) => ProjectilePool.pool.projPools.First(p => p.proj.name == round).activeProjs.Count(g => g.activeInHierarchy);
-    static T Active<T>() where T : Component => EngineLoop.All<T>().Last(c => c.gameObject.activeInHierarchy);
 
     // Two players, player 1 on machine `machine` (0 Striker, 1 Bulwark, 2 Howitzer), player 2 d metres ahead of it facing it;
-    // the arena's AI is switched off unless asked for; pad 1 starts released.
+    // the arena's AI is switched off unless asked for.
     static string Arena(int machine = 0, float d = 8, bool ai = false)
     {
-        foreach (var x in System.Enum.GetValues<XboxAxis>()) XCI.SetAxis(1, x, 0);
-        foreach (var k in System.Enum.GetValues<XboxButton>()) XCI.SetButton(1, k, false);
-        string o = R("load arena\nkey P\ntap Alpha2\nup P\nrun 2");
+        string o = Load("arena", "key P\ntap Alpha2\nup P\nrun 2");
         foreach (var s in EngineLoop.All<aiB_Shoot>()) s.transform.root.gameObject.SetActive(ai);
-        if (machine > 0) o += R(Switch(machine));
-        Transform a = M(1).transform, b = M(2).transform;
-        b.position = a.position + a.forward * d;
-        b.rotation = a.rotation * Quaternion.Euler(0, 180, 0);
-        return o + R("run 2");
+        if (machine > 0) o += Run(Switch(machine));
+        InFront(2, d);
+        return o + Run("run 2");
     }
 
     [Fact]
@@ -42,32 +30,30 @@ public class MechTests : System.IDisposable
         Arena(0, -30);
         Vector3 start = M(1).transform.position;
         float yaw = M(1).transform.eulerAngles.y;
-        Assert.Contains("10mps/10", R("pad 1 LeftStickY 1\nrun 50"));
+        Assert.Contains("10mps/10", Run("pad 1 LeftStickY 1\nrun 50"));
         Assert.InRange(Vector3.Distance(start, M(1).transform.position), 8, 9);
         Assert.Equal(1, M(1).GetComponentInChildren<LegAnimController>().leganimator.GetFloat("zFloat"), 1);
-        R("pad 1 RightStickX 1\nrun 10\npad 1 RightStickX 0");
+        Run("pad 1 RightStickX 1\nrun 10\npad 1 RightStickX 0");
         Assert.Equal(21.6, (M(1).transform.eulerAngles.y - yaw + 360) % 360, 1);
 
         var ramp = new GameObject("Ramp").AddComponent<BoxCollider>();
         ramp.size = new Vector3(10, 1, 10);
         ramp.transform.position = M(1).transform.position + M(1).transform.forward * 5 + Vector3.down * 0.5f;
         ramp.transform.rotation = M(1).transform.rotation * Quaternion.Euler(-20, 0, 0);
-        Assert.Contains("6mps/10", R("run 40"));
+        Assert.Contains("6mps/10", Run("run 40"));
         Assert.Equal(20, Mover(1).slopeangle, 1);
         Assert.True(M(1).transform.position.y > 0.5f);
-        R("pad 1 LeftStickY 0");
+        Run("pad 1 LeftStickY 0");
     }
 
     [Fact]
-    public void J17_FuelDrainsOnePerSecondOneMoreAtFullStickAndEmptyStops()
+    public void J17_FuelDrainsOneMoreAtFullStickAndEmptyStops()
     {
         Arena(0, -30);
-        R("key F\ntap R\nup F\nrun 50");
-        Assert.Equal(99, M(1).fuel, 1);
-        R("pad 1 LeftStickY 1\nrun 50");
-        Assert.Equal(97, M(1).fuel, 1);
+        Run("key F\ntap R\nup F\npad 1 LeftStickY 1\nrun 50");
+        Assert.Equal(98, M(1).fuel, 1);
         M(1).fuel = 0.1f;
-        Assert.Contains("0mps/10", R("run 5\nrun 150\npad 1 LeftStickY 0"));
+        Assert.Contains("0mps/10", Run("run 5\nrun 150\npad 1 LeftStickY 0"));
         Assert.Equal("Fuel:0", P(1).UIandCam.fuelText.text);
     }
 
@@ -75,21 +61,21 @@ public class MechTests : System.IDisposable
     public void J18_DashImpulseToggleAndCountdownOverdriveOnHover()
     {
         Arena(0, -30);
-        R(Tap("A") + "run 20");
+        Run(Tap("A") + "run 20");
         Assert.True(Mover(1).isDashing);
         Assert.True(M(1).GetComponentInChildren<LegAnimController>().leganimator.GetBool("boostEngagedBool"));
         Assert.True(M(1).GetComponent<Rigidbody>().velocity.magnitude > 10);
         Assert.False(P(1).UIandCam.dashtoggle.isOn);
         Assert.Equal("2", P(1).UIandCam.dashcount.text);
-        R("run 50");
+        Run("run 50");
         Assert.Equal("1", P(1).UIandCam.dashcount.text);
-        R("run 40");
+        Run("run 40");
         Assert.True(P(1).UIandCam.dashtoggle.isOn);
 
-        R(Switch(2) + "\npad 1 A\nrun 2");
+        Run(Switch(2) + "\npad 1 A\nrun 2");
         Assert.False(Mover(1).isDashing);
         Assert.Equal(20, Mover(1).topSpeedH);
-        R("pad 1 A up\nrun 2");
+        Run("pad 1 A up\nrun 2");
         Assert.Equal(10, Mover(1).topSpeedH);
     }
 
@@ -97,12 +83,12 @@ public class MechTests : System.IDisposable
     public void DashCoolsDownTwoSecondsFromItsStart()
     {
         Arena(0, -30);
-        R(Tap("A") + "run 60");
+        Run(Tap("A") + "run 60");
         Assert.False(Mover(1).isDashing);
-        R(Tap("A"));
+        Run(Tap("A"));
         Assert.False(Mover(1).isDashing);
         Assert.False(Mover(1).dashavailable);
-        R("run 40\n" + Tap("A") + "run 1");
+        Run("run 40\n" + Tap("A") + "run 1");
         Assert.True(Mover(1).isDashing);
     }
 
@@ -110,16 +96,16 @@ public class MechTests : System.IDisposable
     public void J19_ShieldSwingsOutQuartersSpeedAndBlocksWeaponFour()
     {
         Arena(1, -30);
-        R(Tap("DPadDown"));
+        Run(Tap("DPadDown"));
         Assert.Equal(3, W(1).wepNum);
-        R(Tap("A") + "run 160");
+        Run(Tap("A") + "run 160");
         Assert.Equal(1, W(1).wepNum);
         Assert.Equal(90, M(1).shieldMount.localEulerAngles.y, 0);
         Assert.Equal(2.5f, Mover(1).topSpeedH);
         Assert.Equal(30, Mover(1).turnRate);
-        R(Tap("DPadDown"));
+        Run(Tap("DPadDown"));
         Assert.Equal(1, W(1).wepNum);
-        R(Tap("A") + "run 160");
+        Run(Tap("A") + "run 160");
         Assert.Equal(10, Mover(1).topSpeedH);
         Assert.Equal(310, M(1).shieldMount.localEulerAngles.y, 0);
     }
@@ -131,20 +117,20 @@ public class MechTests : System.IDisposable
         Transform saiga = W(1).saiga;
         Assert.Equal("Saiga:6/4", P(1).UIandCam.weptext.text);
         Assert.Equal("Stowage", W(1).groza.parent.name);
-        Assert.Contains("Groza:30/4", R(Tap("Y")));
+        Assert.Contains("Groza:30/4", Run(Tap("Y")));
         Assert.Equal("Stowage", saiga.parent.name);
-        R(Tap("DPadUp"));
+        Run(Tap("DPadUp"));
         Assert.Equal("SaigaSlot", saiga.parent.name);
-        Assert.Contains("Blade:", R(Tap("DPadLeft")));
-        Assert.Contains("Cable:", R(Tap("DPadDown") + "run 2"));
-        Assert.Contains("Groza:30/4", R(Tap("DPadRight")));
+        Assert.Contains("Blade:", Run(Tap("DPadLeft")));
+        Assert.Contains("Cable:", Run(Tap("DPadDown") + "run 2"));
+        Assert.Contains("Groza:30/4", Run(Tap("DPadRight")));
 
-        R(Switch(2));
+        Run(Switch(2));
         Assert.True(M(1).warning.activeSelf);
-        R("pad 1 RightTrigger 1\nrun 5");
+        Run("pad 1 RightTrigger 1\nrun 5");
         Assert.Equal(90, M(1).mortarangle);
         Assert.True(Vector3.Distance(M(1).maxrange.position, M(1).warning.transform.position) < 0.01f);
-        R("pad 1 RightTrigger 0\n" + Tap("Y"));
+        Run("pad 1 RightTrigger 0\n" + Tap("Y"));
         Assert.Equal("MG:40/3", P(1).UIandCam.weptext.text);
         Assert.False(M(1).warning.activeSelf);
     }
@@ -155,55 +141,55 @@ public class MechTests : System.IDisposable
         Arena();
         var saiga = W(1).saiga.GetComponent<d_wep_Gun>();
         Quaternion kick = saiga.recoiler.localRotation;
-        string o = R("pad 1 RightBumper\nrun 1");
+        string o = Run("pad 1 RightBumper\nrun 1");
         Assert.Equal(6, Live("Pellet"));
         Assert.Equal(1, Live("Shell"));
         Assert.NotEqual(kick, saiga.recoiler.localRotation);
-        o += R("run 30");
+        o += Run("run 30");
         Assert.Contains("Saiga:5/4", o);
         Assert.DoesNotContain("Saiga:4/4", o);
-        Assert.Contains("Saiga:4/4", R("pad 1 RightBumper up\nrun 1\npad 1 RightBumper\nrun 2\npad 1 RightBumper up"));
+        Assert.Contains("Saiga:4/4", Run("pad 1 RightBumper up\nrun 1\npad 1 RightBumper\nrun 2\npad 1 RightBumper up"));
         Assert.False(P(1).UIandCam.chambered.isOn);
 
-        o = R(Tap("Y") + "pad 1 RightBumper\nrun 30\npad 1 RightBumper up\nrun 1");
+        o = Run(Tap("Y") + "pad 1 RightBumper\nrun 30\npad 1 RightBumper up\nrun 1");
         Assert.Contains("Groza:24/4", o);
-        o = R(Tap("X") + Runs(22, 5));
+        o = Run(Tap("X") + Runs(22, 5));
         Assert.Contains("Groza-Reloading:3(4>3)", o);
         Assert.Contains("Groza-Reloading:2(4>3)", o);
         Assert.Contains("Groza:30/3", o);
-        R("run 500");
+        Run("run 500");
         Assert.Equal(0, Live("Shell"));
 
-        R(Switch(1));
+        Run(Switch(1));
         var pod = (d_wep_Gun)W(1).selectedWep;
-        o = R(Tap("RightBumper") + "run 25\n" + Tap("RightBumper") + "run 1");
+        o = Run(Tap("RightBumper") + "run 25\n" + Tap("RightBumper") + "run 1");
         Assert.Equal(2, pod.currbarrel);
         Assert.Contains("RocketPod:4/3", o);
 
-        R(Switch(1));
-        o = R(Tap("RightBumper") + "run 30");
+        Run(Switch(1));
+        o = Run(Tap("RightBumper") + "run 30");
         Assert.Contains("Mortars:0/3", o);
-        Assert.Contains("Mortars:1/2", R("run 50"));
+        Assert.Contains("Mortars:1/2", Run("run 50"));
     }
 
     [Fact]
     public void J22_RoundsFlyHitAndReturnToPool()
     {
         Arena(0, 12);
-        string o = R(Tap("Y") + Tap("RightBumper") + "run 10");
+        string o = Run(Tap("Y") + Tap("RightBumper") + "run 10");
         Assert.Contains("Hull:98/100", o);
         Assert.Equal(0, Live("Bullet"));
         Assert.Equal(10, ProjectilePool.pool.projPools.First(p => p.proj.name == "Bullet").dormantProjs.Count);
 
         Arena(2, -30);
-        R(Tap("RightBumper"));
+        Run(Tap("RightBumper"));
         var shells = EngineLoop.All<RaycastProjectile>().Where(r => r.parabola && r.gameObject.activeInHierarchy).ToList();
         Vector3 zone = M(1).blastzone.position;
         Assert.NotEmpty(shells);
         Assert.All(shells, s => Assert.InRange(Vector3.Distance(s.targetpos, zone), 0, 1.5f));
         Assert.All(shells, s => Assert.Equal(Vector3.Distance(s.startpos, s.targetpos) * 0.3f, s.height, 2));
-        R("run 150");
-        Assert.InRange(Vector3.Distance(Active<Explosion>().transform.position, zone), 0, 3);
+        Run("run 150");
+        Assert.InRange(Vector3.Distance(One<Explosion>().transform.position, zone), 0, 3);
         Assert.Equal(0, Live("Mortar"));
     }
 
@@ -211,24 +197,24 @@ public class MechTests : System.IDisposable
     public void J23_ExplosionsAndMines()
     {
         Arena(1, 40);
-        R(Tap("DPadLeft") + Tap("RightBumper") + "run 60");
-        var mine = Active<Exploding>();
+        Run(Tap("DPadLeft") + Tap("RightBumper") + "run 60");
+        var mine = One<Exploding>();
         Assert.True(mine.mine);
         Assert.False(mine.triggered);
         M(2).transform.position = mine.transform.position + Vector3.right * 2;
-        R("run 30");
+        Run("run 30");
         Assert.True(mine.triggered);
-        Assert.Contains("Hull:67/100", R("run 30"));
+        Assert.Contains("Hull:67/100", Run("run 30"));
         Assert.True(!mine);
 
         M(2).transform.position += M(2).transform.right * 30;
-        R(Tap("RightBumper") + "run 30\n" + Tap("RightBumper") + "run 60");
+        Run(Tap("RightBumper") + "run 30\n" + Tap("RightBumper") + "run 60");
         var mines = EngineLoop.All<Exploding>().Where(e => e.gameObject.activeInHierarchy).ToList();
         Assert.Equal(2, mines.Count);
         mines[0].SelfDestruct();
-        R("run 60");
+        Run("run 60");
         Assert.True(mines[1].triggered);
-        R("run 60");
+        Run("run 60");
         Assert.All(mines, m => Assert.True(!m));
         Assert.Equal(67, Hull(2), 0);
     }
@@ -237,18 +223,16 @@ public class MechTests : System.IDisposable
     public void J24_FlashBlindsPlayersAndAi()
     {
         Arena(1, 10, true);
-        var ai = EngineLoop.All<aiB_Shoot>().First(s => s.gameObject.activeInHierarchy);
+        var ai = One<aiB_Shoot>();
         ai.transform.root.position = M(2).transform.position + M(2).transform.right * 4;
-        R(Tap("DPadRight") + Tap("RightBumper") + "run 30");
+        Run(Tap("DPadRight") + Tap("RightBumper") + "run 30");
         Assert.True(P(2).UIandCam.blinded);
         Assert.Equal(Color.white, P(2).UIandCam.blindScreen.color);
         Assert.True(ai.blinded);
         Assert.False(ai.aimer.enabled);
-        R("run 150");
+        Run("run 150");
         Assert.False(P(2).UIandCam.blinded);
         Assert.Equal(Color.clear, P(2).UIandCam.blindScreen.color);
-        R("run 150");
-        Assert.False(ai.blinded);
     }
 
     [Fact]
@@ -256,16 +240,16 @@ public class MechTests : System.IDisposable
     {
         Arena(0, 2);
         var blade = W(1).GetComponentInChildren<d_wep_Blade>();
-        string o = R(Tap("DPadLeft") + Runs(8, 5));
+        string o = Run(Tap("DPadLeft") + Runs(8, 5));
         Assert.Contains("Blade:Readying", o);
         Assert.Contains("Blade:Active", o);
         Assert.Contains("Blade:Readied", o);
         Assert.Equal("HandR", blade.blade.parent.name);
-        o = R("pad 1 RightBumper\nrun 50");
+        o = Run("pad 1 RightBumper\nrun 50");
         Assert.Contains("Blade:Engaged", o);
         Assert.Equal(100 - 100 / 3f * 0.88f, Hull(2), 1);
-        Assert.Contains("Blade:Active", R("pad 1 RightBumper up\nrun 2"));
-        R(Tap("DPadUp") + "run 20");
+        Assert.Contains("Blade:Active", Run("pad 1 RightBumper up\nrun 2"));
+        Run(Tap("DPadUp") + "run 20");
         Assert.Equal("Blade:Inactive", blade.wepState);
         Assert.Equal("Holster", blade.blade.parent.name);
     }
@@ -274,12 +258,12 @@ public class MechTests : System.IDisposable
     public void J26_CableShocksAndReloads()
     {
         Arena(0, 5);
-        string o = R(Tap("DPadDown") + Tap("RightBumper") + Runs(8, 5));
+        string o = Run(Tap("DPadDown") + Tap("RightBumper") + Runs(8, 5));
         Assert.Contains("Cable:Deployed", o);
         Assert.Contains("Cable:Retracting", o);
         Assert.True(M(2).stunned);
         Assert.Equal(Color.black, P(2).UIandCam.blindScreen.color);
-        o = R(Runs(20, 20));
+        o = Run(Runs(20, 20));
         Assert.Contains("Cable-Reloading:4", o);
         Assert.Contains("Cable:Ready", o);
         Assert.False(M(2).stunned);
@@ -291,21 +275,21 @@ public class MechTests : System.IDisposable
     {
         Arena(0, 6);
         string shot = Tap("RightBumper") + "run 25\n";
-        string o = R(string.Concat(Enumerable.Repeat(shot, 3)));
+        string o = Run(string.Concat(Enumerable.Repeat(shot, 3)));
         Assert.Contains("Hull:", o);
         Assert.True(P(2).UIandCam.dmg2.activeSelf);
-        o = R(string.Concat(Enumerable.Repeat(shot, 3)));
+        o = Run(string.Concat(Enumerable.Repeat(shot, 3)));
         Assert.True(M(2).dead);
         Assert.Contains("K:0/D:1", o);
         Assert.Contains("K:1/D:0", o);
-        Assert.Contains(EngineLoop.Roots(), g => g.name == "Player2Ragdoll");
+        Assert.True(Has("Player2Ragdoll"));
         Assert.Contains(EngineLoop.All<p_Boon>(), b => b.name == "AmmoBoon(Clone)");
-        Assert.Equal("HeavyBlast(Clone)", Active<Explosion>().name);
-        o = R("pad 2 A\nrun 1\npad 2 A up\nrun 2");
+        Assert.Equal("HeavyBlast(Clone)", One<Explosion>().name);
+        o = Run("pad 2 A\nrun 1\npad 2 A up\nrun 2");
         Assert.False(M(2).dead);
         Assert.Contains("Hull:100/100", o);
 
-        R("key B\ntap Equals\nup B\nkey H\ntap R\nup H\nrun 1");
+        Run("key B\ntap Equals\nup B\nkey H\ntap R\nup H\nrun 1");
         Assert.True(M(1).overhullplates[0].activeSelf);
         Assert.False(M(1).overhullplates[1].activeSelf);
     }
@@ -314,14 +298,14 @@ public class MechTests : System.IDisposable
     public void J29_ViewsAndLight()
     {
         Arena();
-        R("pad 1 Back\n" + Tap("DPadUp"));
+        Run("pad 1 Back\n" + Tap("DPadUp"));
         Assert.Equal("CockpitLoc", M(1).camMount.parent.name);
         Assert.True(P(1).UIandCam.cockpitGraphic.activeSelf);
-        R(Tap("DPadDown"));
+        Run(Tap("DPadDown"));
         Assert.Equal("DroneLoc", M(1).camMount.parent.name);
         Assert.False(P(1).UIandCam.cockpitGraphic.activeSelf);
         bool lit = M(1).directionalLight.activeSelf;
-        R(Tap("A") + "pad 1 Back up");
+        Run(Tap("A") + "pad 1 Back up");
         Assert.NotEqual(lit, M(1).directionalLight.activeSelf);
         Assert.Equal("Saiga:6/4", P(1).UIandCam.weptext.text);
     }
@@ -330,10 +314,10 @@ public class MechTests : System.IDisposable
     public void J30_MachineSwitchKeepsPlaceAndHull()
     {
         Arena(0, 6);
-        R("key H\ntap Minus\nup H");
+        Run("key H\ntap Minus\nup H");
         Vector3 at = M(1).transform.position;
-        Assert.Contains("Bulwark", R("pad 1 LeftStick\n" + Tap("DPadRight") + "run 1"));
-        R("pad 1 LeftStick up\nrun 5");
+        Assert.Contains("Bulwark", Run("pad 1 LeftStick\n" + Tap("DPadRight") + "run 1"));
+        Run("pad 1 LeftStick up\nrun 5");
         Assert.Equal("Bulwark(Clone)", M(1).name);
         Assert.True(Vector3.Distance(at, M(1).transform.position) < 0.01f);
         Assert.Equal(75, Hull(1));

@@ -3,18 +3,15 @@ using UnityEngine;
 using Xunit;
 
 // Issue 7, scene `mission`: mission rules, the bomber and killField, tank, truck, turret, helicopter, battleship.
-public class MissionTests
+public class MissionTests : TestHost
 {
-    static T One<T>() where T : Component => EngineLoop.All<T>().First();
-    static p_playerController P1 => EngineLoop.All<p_playerController>().First(p => p.myint == 1);
-    static d_Materiel Mat(string name) => EngineLoop.All<d_Materiel>().First(m => m.name == name);
+    static d_Materiel Mat(string path) => Get(path).GetComponent<d_Materiel>();
     static c_Turret Turret => EngineLoop.All<c_Turret>().First(t => t.transform.parent.name == "Turret");
-    static bool Alive(string root) => EngineLoop.Roots().Any(r => r.name == root);
 
     static string Kill(params ControlledObj[] units)
     {
         foreach (var u in units) u.GetComponentInChildren<d_Materiel>().InstaKill();
-        return Program.Run("run 1");
+        return Run("run 1");
     }
 
     static ControlledObj[] Targets => new ControlledObj[] { One<c_Tank>(), One<c_Truck>(), One<c_Battleship>() };
@@ -23,13 +20,13 @@ public class MissionTests
     [Fact]
     public void MissionCompletesWhenEveryTargetIsDestroyed()
     {
-        Program.Run("load mission");
+        Load("mission");
         Assert.Equal(-45, Turret.clampedSubrot);
-        Assert.Contains("GameManager/Canvas/Status: Sink the fleet, hold the outpost", Program.Run("run 1"));
+        Assert.Contains("GameManager/Canvas/Status: Sink the fleet, hold the outpost", Run("run 1"));
         var r = One<r_Mission>();
         Assert.All(r.gm.playerControllers, p => Assert.Equal("Anf Squad", p.faction));
         Assert.Equal((3, 1), (r.destructObjects.Count, r.protectObjects.Count));
-        Program.Run("run 150");
+        Run("run 150");
         Assert.False(r.gamestatusText.gameObject.activeSelf);
         Kill(Targets.Take(2).ToArray());
         Assert.False(r.aftermissionoptionsObject.activeSelf);
@@ -41,9 +38,9 @@ public class MissionTests
     [Fact]
     public void LosingTheOutpostFailsEvenIfTargetsFallLater()
     {
-        Program.Run("load mission\nrun 1");
+        Load("mission", "run 1");
         Mat("Outpost").InstaKill();
-        Assert.Contains("Status: Mission Failed", Program.Run("run 1"));
+        Assert.Contains("Status: Mission Failed", Run("run 1"));
         Assert.DoesNotContain("Mission Complete", Kill(Targets));
         Assert.Equal("Mission Failed", One<r_Mission>().gamestatusText.text);
     }
@@ -52,11 +49,11 @@ public class MissionTests
     [Fact]
     public void PlayerRespawnsWhereItDied()
     {
-        Program.Run("load mission\nrun 100\nkey K\ntap Alpha1\nup K");
-        var co = P1.co;
+        Load("mission", "run 100\nkey K\ntap Alpha1\nup K");
+        var co = P(1).co;
         var at = co.transform.position;
         Assert.True(co.dead);
-        Program.Run("pad 1 A\nrun 1\npad 1 A up");
+        Run(Tap("A"));
         Assert.False(co.dead);
         Assert.InRange((co.transform.position - at).magnitude, 0, 0.05f);
     }
@@ -66,28 +63,28 @@ public class MissionTests
     [Fact]
     public void HelicopterDiesOnLandingHoversFiresAndFalls()
     {
-        Program.Run("load mission\nrun 10");
+        Load("mission", "run 10");
         var h = One<c_Heli>();
         h.materiel.InstaKill();
-        Program.Run("run 5");
+        Run("run 5");
         Assert.True(h.gameObject.activeSelf && h.dying);
-        Program.Run("run 100");
+        Run("run 100");
         Assert.False(h.gameObject.activeSelf);
-        Assert.True(Alive("HeavyBlast(Clone)") && Alive("AmmoBoon(Clone)"));
-        Program.Run("send Heli/Body c_Heli Respawn");
+        Assert.True(Has("HeavyBlast(Clone)") && Has("AmmoBoon(Clone)"));
+        Run("send Heli/Body c_Heli Respawn");
         Assert.True(h.gameObject.activeSelf && !h.dead);
         Assert.Equal(100, h.materiel.hull);
 
         One<NanjouReika>().terget.position = new Vector3(15, 0, 50);
-        P1.co.transform.position = new Vector3(18, 0, 75);
-        Program.Run("run 300");
+        P(1).co.transform.position = new Vector3(18, 0, 75);
+        Run("run 300");
         var p = h.transform.position;
         Assert.InRange(p.y, 13.5f, 15);
         Assert.InRange(new Vector2(p.x - 15, p.z - 50).magnitude, 0, 2);
         Assert.True(h.mgL.currAmmo < 20 || h.rkL.currAmmo < 20);
 
         h.GetShocked(1);
-        Program.Run("run 40");
+        Run("run 40");
         Assert.True(h.stunned && h.transform.position.y < p.y - 1);
     }
 
@@ -96,11 +93,11 @@ public class MissionTests
     [Fact]
     public void TankTruckAndTurretFightDieAndRespawn()
     {
-        Program.Run("load mission");
-        P1.co.transform.position = new Vector3(-15, 0, -15);
-        Program.Run("run 250");
+        Load("mission");
+        P(1).co.transform.position = new Vector3(-15, 0, -15);
+        Run("run 250");
         var tank = EngineLoop.All<ai_Tank>().First();
-        Assert.Equal(P1.materiel, tank.targetedMateriel);
+        Assert.Equal(P(1).materiel, tank.targetedMateriel);
         Assert.NotEqual(0f, One<c_Tank>().mainrot.localEulerAngles.y);
         Assert.True((One<c_Tank>().transform.position - new Vector3(-15, 0, 0)).magnitude > 5);
         var truck = One<c_Truck>();
@@ -113,8 +110,8 @@ public class MissionTests
             var at = u.transform.position;
             Kill(u);
             Assert.False(u.gameObject.activeSelf);
-            Assert.True(Alive("HeavyBlast(Clone)") && Alive("AmmoBoon(Clone)"));
-            Program.Run("send " + path + " Respawn");
+            Assert.True(Has("HeavyBlast(Clone)") && Has("AmmoBoon(Clone)"));
+            Run("send " + path + " Respawn");
             Assert.True(u.gameObject.activeSelf);
             Assert.Equal(at, u.transform.position);
             Assert.Equal(100, u.GetComponentInChildren<d_Materiel>().hull);
@@ -125,31 +122,31 @@ public class MissionTests
     [Fact]
     public void BattleshipRadarEngineAndDeath()
     {
-        Program.Run("load mission");
+        Load("mission");
         var s = One<c_Battleship>();
-        P1.co.transform.position = s.transform.position + new Vector3(25, 0, 0);
-        Program.Run("run 60");
-        Assert.All(s.aimers, a => Assert.Equal(P1.materiel.transform, a.aimTarget));
+        P(1).co.transform.position = s.transform.position + new Vector3(25, 0, 0);
+        Run("run 60");
+        Assert.All(s.aimers, a => Assert.Equal(P(1).materiel.transform, a.aimTarget));
 
         var w = One<NanjouReika>();
         w.terget.position = new Vector3(-100, 0, 0);
-        Program.Run("run 1");
+        Run("run 1");
         Assert.All(w.movers, m => Assert.Equal(w.terget.position, m.moveTarget.position));
 
         var p = s.transform.position;
-        Program.Run("run 50");
+        Run("run 50");
         float before = (s.transform.position - p).magnitude;
-        Mat("Engine").InstaKill();
+        Mat("Ship/Engine").InstaKill();
         p = s.transform.position;
-        Program.Run("run 50");
+        Run("run 50");
         Assert.True((s.transform.position - p).magnitude < before * 0.9f);
         Assert.Equal(100 - 6.666f, s.materiel.hull, 3);
-        Assert.True(Mat("Engine").smokin.activeSelf && !Mat("Engine").gameObject.activeSelf);
+        Assert.True(Mat("Ship/Engine").smokin.activeSelf && !Mat("Ship/Engine").gameObject.activeSelf);
 
         s.materiel.InstaKill();
-        Program.Run("run 200");
-        Assert.True(s.isexploding && Alive("HeavyBlast(Clone)"));
-        Program.Run("run 400");
+        Run("run 200");
+        Assert.True(s.isexploding && Has("HeavyBlast(Clone)"));
+        Run("run 400");
         Assert.False(s.isexploding);
     }
 
@@ -157,18 +154,18 @@ public class MissionTests
     [Fact]
     public void BomberDropsPlayersAndKillFieldKills()
     {
-        Program.Run("load mission\nrun 1");
+        Load("mission", "run 1");
         var b = One<moveBomber>();
         var spots = b.GetComponentInChildren<g_spawnManager>().spawnspots;
-        Assert.Contains(P1.co.rgbdy, b.cargo);
+        Assert.Contains(P(1).co.rgbdy, b.cargo);
         var crate = b.cargo.First(r => r.name == "Crate");
         Assert.InRange(crate.velocity.z, 19, 20);
-        Program.Run("run 150");
+        Run("run 150");
         Assert.False(b.gameObject.activeSelf);
-        Assert.Equal(P1.co.transform, spots[0].parent);
+        Assert.Equal(P(1).co.transform, spots[0].parent);
 
-        P1.co.transform.position = One<killField>().transform.position;
-        Assert.Contains("K:0/D:1", Program.Run("run 2"));
-        Assert.True(P1.co.dead);
+        P(1).co.transform.position = One<killField>().transform.position;
+        Assert.Contains("K:0/D:1", Run("run 2"));
+        Assert.True(P(1).co.dead);
     }
 }
