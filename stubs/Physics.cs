@@ -312,20 +312,26 @@ namespace UnityEngine
 
             var cols = Live();
             foreach (var c in cols) c.body = c.attachedRigidbody;
-            foreach (var c in cols)
-            {
-                var b = c.body;
-                if (c.isTrigger || !b || b.isKinematic) continue;
-                c.Place();
-                foreach (var o in cols)
+            // Static and kinematic colliders push first and last, so they always hold a body; between, a body that one
+            // holds does not yield to a body that none holds.
+            var held = new HashSet<Rigidbody>();
+            foreach (bool statics in new[] { true, false, true })
+                foreach (var c in cols)
                 {
-                    if (o.isTrigger || ReferenceEquals(o.body, b) || !Contact(c, o, out var n, out var depth)) continue;
-                    b.transform.position += n * depth;
+                    var b = c.body;
+                    if (c.isTrigger || !b || b.isKinematic) continue;
                     c.Place();
-                    float vn = Vector3.Dot(b.velocity, n);
-                    if (vn < 0) b.velocity -= n * vn;
+                    foreach (var o in cols)
+                    {
+                        if (o.isTrigger || ReferenceEquals(o.body, b) || (!o.body || o.body.isKinematic) != statics
+                            || !statics && held.Contains(b) && !held.Contains(o.body) || !Contact(c, o, out var n, out var depth)) continue;
+                        if (statics) held.Add(b);
+                        b.transform.position += n * depth;
+                        c.Place();
+                        float vn = Vector3.Dot(b.velocity, n);
+                        if (vn < 0) b.velocity -= n * vn;
+                    }
                 }
-            }
 
             foreach (var c in cols) c.Place();
             var now = new HashSet<(Collider, Collider)>();

@@ -58,26 +58,32 @@ public class MissionTests : TestHost
         Assert.InRange((co.transform.position - at).magnitude, 0, 0.05f);
     }
 
-    // J36: dies only on landing (here killed while climbing), drops, respawns, hovers over its move target, fires by
-    // bumpers, falls while shocked.
+    // J36: dies only on landing (here on the battleship parked under it, which the ground holds), drops, respawns, hovers
+    // over its move target, fires by bumpers, falls while shocked.
     [Fact]
     public void HelicopterDiesOnLandingHoversFiresAndFalls()
     {
-        Load("mission", "run 10");
+        Load("mission");
         var h = One<c_Heli>();
+        var s = One<c_Battleship>();
+        One<NanjouReika>().terget.position = s.transform.position + s.transform.forward * 25;
+        Run("run 400");
         h.materiel.InstaKill();
         Run("run 5");
         Assert.True(h.gameObject.activeSelf && h.dying);
-        Run("run 100");
+        for (int i = 0; i < 300 && h.gameObject.activeSelf; i++) Run("run 1");
         Assert.False(h.gameObject.activeSelf);
-        Assert.True(Has("HeavyBlast(Clone)") && Has("AmmoBoon(Clone)"));
+        Assert.InRange(h.transform.position.y, 2.9f, 3.1f);
+        Assert.Equal(0, s.transform.position.y, 3);
+        foreach (var n in new[] { "HeavyBlast(Clone)", "AmmoBoon(Clone)" })
+            Assert.Contains(EngineLoop.Roots(), r => r.name == n && (r.transform.position - h.transform.position).magnitude < 3);
         Run("send Heli/Body c_Heli Respawn");
         Assert.True(h.gameObject.activeSelf && !h.dead);
         Assert.Equal(100, h.materiel.hull);
 
         One<NanjouReika>().terget.position = new Vector3(15, 0, 50);
         P(1).co.transform.position = new Vector3(18, 0, 75);
-        Run("run 300");
+        Run("run 450");
         var p = h.transform.position;
         Assert.InRange(p.y, 13.5f, 15);
         Assert.InRange(new Vector2(p.x - 15, p.z - 50).magnitude, 0, 2);

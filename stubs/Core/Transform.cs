@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Transform and RectTransform: hierarchy and local/world pose (Euler order Z, X, Y).
+// Stands in for UnityEngine.Transform, RectTransform and MissingReferenceException: hierarchy and local/world pose (Euler order Z, X, Y).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,6 +19,7 @@ namespace UnityEngine
 
         public void SetParent(Transform parent)
         {
+            if (destroyed) throw new MissingReferenceException("The Transform of " + name + " has been destroyed but is still used.");
             Vector3 pos = position, s = lossyScale;
             Quaternion rot = rotation;
             Attach(parent);
@@ -80,6 +81,11 @@ namespace UnityEngine
             position = point + q * (position - point);
             rotation = q * rotation;
         }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 
     public sealed class RectTransform : Transform
