@@ -34,7 +34,12 @@ public class Exploding : MonoBehaviour
         {
             mineDurRemain = mineDuration;
         }
-        else
+    }
+
+    // After Instantiate has returned, so the round that spawned it has handed it the damage dealer.
+    void Start()
+    {
+        if (!mine)
         {
             DealDamage();
         }

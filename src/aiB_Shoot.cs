@@ -120,8 +120,8 @@ public class aiB_Shoot : MonoBehaviour, IAIAddable {
    {
     CheckIfGunCanHitTarget();
    }
-   AttackInputs();
   }
+  AttackInputs();
 
   if(blinded || recovering)
   RecoverBlinded();

@@ -63,6 +63,7 @@ public class c_Tank : ControlledObj {
         Vector3 localinput = mainrot.InverseTransformDirection(lsx, lsy, 0);
         dir.z = lsy;
         dir.x = lsx;
+        dir.y = 0;
 
         if (inheritturret)
         {

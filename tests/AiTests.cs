@@ -127,18 +127,25 @@ public class AiTests : TestHost
         Assert.Equal("FTTTTFFFFT", held);
     }
 
-    // A blinded shooter stops and turns its aimer off; after the blind and the recovery the aimer is driven again.
+    // A blinded shooter lets go of its trigger, fires nothing and turns its aimer off; after the blind and the recovery
+    // the aimer is driven again.
     [Fact]
     public void BlindAndRecover()
     {
         Arena();
         var s = One<aiB_Shoot>();
         var a = One<aiB_Aim>();
-        Run("run 10");
+        for (int i = 0; i < 300 && !s.co.bumpR; i++) Run("run 1");
+        Assert.True(s.co.bumpR);
+        var gun = s.gun;
+        int ammo = gun.currAmmo;
         s.Blinded(0.5f);
         Assert.False(a.enabled);
         Assert.DoesNotContain(a, M.aimers);
-        Run("run 30");
+        Run("run 20");
+        Assert.True(s.blinded && !s.co.bumpR);
+        Assert.Equal(ammo, gun.currAmmo);
+        Run("run 10");
         Assert.True(s.recovering && !s.blinded && !a.enabled);
         Run("run 50");
         Assert.False(s.recovering);

@@ -7,13 +7,6 @@ public class ArenaTests : TestHost
     // Loads the arena fresh and runs commands after two frames.
     static string Arena(string commands = "") => Load("arena", "run 2\n" + commands);
 
-    // Battle log rows as "damager> damage >target".
-    static string[] Log()
-    {
-        var c = g_GameManager.gm.damagerecordObj.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => (t.text ?? "").Split('\n')).ToArray();
-        return Enumerable.Range(0, c[0].Length - 1).Select(i => c[1][i] + " " + c[2][i] + " " + c[3][i]).ToArray();
-    }
-
     [Fact] // J2
     public void PlayerCountKeysSplitTheScreen()
     {

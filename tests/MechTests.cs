@@ -188,9 +188,13 @@ public class MechTests : TestHost
         Assert.NotEmpty(shells);
         Assert.All(shells, s => Assert.InRange(Vector3.Distance(s.targetpos, zone), 0, 1.5f));
         Assert.All(shells, s => Assert.Equal(Vector3.Distance(s.startpos, s.targetpos) * 0.3f, s.height, 2));
-        Run("run 150");
+        M(2).transform.position = zone;
+        o = Run("run 150");
         Assert.InRange(Vector3.Distance(One<Explosion>().transform.position, zone), 0, 3);
         Assert.Equal(0, Live("Mortar"));
+        // Its blast kills player 2 and credits the shooter.
+        Assert.Contains("Player/UI/HUD/Score: K:1/D:0", o);
+        Assert.Contains(Log(), l => System.Text.RegularExpressions.Regex.IsMatch(l, @"^Player1> \d+d-\d+explosion\(kill\) >Player2$"));
     }
 
     [Fact]

@@ -100,7 +100,7 @@ public class MissionTests : TestHost
     public void TankTruckAndTurretFightDieAndRespawn()
     {
         Load("mission");
-        P(1).co.transform.position = new Vector3(-15, 0, -15);
+        P(1).co.transform.position = new Vector3(-15, 0, 15);
         Run("run 250");
         var tank = EngineLoop.All<ai_Tank>().First();
         Assert.Equal(P(1).materiel, tank.targetedMateriel);
@@ -122,6 +122,17 @@ public class MissionTests : TestHost
             Assert.Equal(at, u.transform.position);
             Assert.Equal(100, u.GetComponentInChildren<d_Materiel>().hull);
         }
+    }
+
+    // With no player in range the tank drives onto its move target, whatever its turret's pitch.
+    [Fact]
+    public void TankClosesOnItsMoveTarget()
+    {
+        Load("mission");
+        P(1).co.transform.position = new Vector3(100, 0, -100);
+        Run("run 300");
+        Assert.Null(EngineLoop.All<ai_Tank>().First().targetedMateriel);
+        Assert.InRange(Vector3.Distance(One<c_Tank>().transform.position, Get("TankTarget").position), 0, 1);
     }
 
     // J38: the radar aims every turret; losing the engine slows the ship and costs hull; death keeps exploding; NanjouReika steers.

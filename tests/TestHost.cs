@@ -25,6 +25,13 @@ public abstract class TestHost
     public static bool Has(string root) => EngineLoop.Roots().Any(r => r.name == root);
     public static string Tap(string button) => $"pad 1 {button}\nrun 1\npad 1 {button} up\n";
 
+    // Battle log rows as "damager> damage >target".
+    public static string[] Log()
+    {
+        var c = g_GameManager.gm.damagerecordObj.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => (t.text ?? "").Split('\n')).ToArray();
+        return Enumerable.Range(0, c[0].Length - 1).Select(i => c[1][i] + " " + c[2][i] + " " + c[3][i]).ToArray();
+    }
+
     // Puts player n's machine d metres in front of player 1's, facing it.
     public static void InFront(int n, float d)
     {
