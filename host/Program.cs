@@ -90,11 +90,14 @@ public static class Program
 
     static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 
-    // An object by name or by the tail of its path; active objects first.
+    // An object by name or by the tail of its path; active objects first, or with "[n]" the n-th match in scene order.
     public static GameObject Find(string path)
     {
+        Match n = Regex.Match(path, @"^(.*)\[(\d+)\]$");
+        string tail = n.Success ? n.Groups[1].Value : path;
         var all = EngineLoop.Roots().SelectMany(r => Tree(r.transform))
-            .Where(t => ("/" + Path(t)).EndsWith("/" + path)).Select(t => t.gameObject).ToList();
+            .Where(t => ("/" + Path(t)).EndsWith("/" + tail)).Select(t => t.gameObject).ToList();
+        if (n.Success) return all.ElementAtOrDefault(int.Parse(n.Groups[2].Value) - 1) ?? throw new Exception("no object " + path);
         return all.FirstOrDefault(g => g.activeInHierarchy) ?? all.FirstOrDefault() ?? throw new Exception("no object " + path);
     }
 
@@ -135,15 +138,22 @@ public static class Program
         Console.WriteLine($"{Path(t)} active={go.activeSelf} inHierarchy={go.activeInHierarchy} position={t.position} rotation={t.eulerAngles}");
         foreach (Component c in t.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == go && !(c is Transform)))
         {
-            Type ty = c.GetType();
-            var vals = ty.GetFields(BindingFlags.Instance | BindingFlags.Public).Select(f => f.Name + "=" + Fmt(f.GetValue(c)));
-            if (ty.Assembly == typeof(Component).Assembly)
-                vals = vals.Concat(ty.GetProperties().Where(p => p.CanWrite && p.GetSetMethod() != null && p.GetIndexParameters().Length == 0
-                        && (p.PropertyType.IsValueType || p.PropertyType == typeof(string))
-                        && p.DeclaringType != typeof(Component) && p.DeclaringType != typeof(UnityEngine.Object))
-                    .Select(p => p.Name + "=" + Fmt(p.GetValue(c))));
-            Console.WriteLine($"  {ty.Name}: {string.Join(", ", vals)}");
+            Console.WriteLine($"  {c.GetType().Name}: {Values(c)}");
+            if (c is Terrain terrain && terrain.terrainData) Console.WriteLine($"    TerrainData: {Values(terrain.terrainData)}");
         }
+    }
+
+    // Public fields; on the stand-in's components also the readable properties of plain values.
+    static string Values(object o)
+    {
+        Type ty = o.GetType();
+        var vals = ty.GetFields(BindingFlags.Instance | BindingFlags.Public).Select(f => f.Name + "=" + Fmt(f.GetValue(o)));
+        if (o is Component && ty.Assembly == typeof(Component).Assembly)
+            vals = vals.Concat(ty.GetProperties().Where(p => p.GetIndexParameters().Length == 0
+                    && (p.PropertyType.IsValueType || p.PropertyType == typeof(string))
+                    && p.DeclaringType != typeof(Component) && p.DeclaringType != typeof(UnityEngine.Object))
+                .Select(p => p.Name + "=" + Fmt(p.GetValue(o))));
+        return string.Join(", ", vals);
     }
 
     static string Fmt(object v)
@@ -151,6 +161,7 @@ public static class Program
         switch (v)
         {
             case null: return "null";
+            case Material m: return m ? m.name + " " + m.color : "null";
             case UnityEngine.Object o: return o ? o.name : "null";
             case string s: return "\"" + s + "\"";
             case float f: return f.ToString("0.###", CultureInfo.InvariantCulture);

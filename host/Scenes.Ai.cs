@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-// Scene `arena`, issue 6: aiManager, an AI mech of its own faction with a health bar, colour schemes, terrain and skybox cycling.
+// Scene `arena`: aiManager, an AI mech of its own faction with a health bar, colour schemes, terrain and skybox cycling.
 public static partial class Scenes
 {
     public static aiManager.AIRunner AiRunner = aiManager.AIRunner.fixedfrommanager;

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-// Scene `arena` (issue 5): game manager, free-for-all rules, players. For reuse by other scenes:
+// Scene `arena`: game manager, free-for-all rules, players. For reuse by other scenes:
 // BuildGameManager(ground): player count, ground of that size, pool, machines, root "Player" (p_playerController, HUD,
 // cameras) and root "GameManager" (Canvas with labels, pause menu, battle log; audio listener), the caller adds the rules
 // (and a spawn manager) under it; BuildSpawnManager(parent, r, easy): four spots at r and four easy ones at easy around parent.

@@ -89,7 +89,7 @@ public static partial class Scenes
                 name = n, size = new Vector3(100, 20, 100), heights = new float[5, 5], alphamaps = new float[4, 4, 3],
                 detailLayers = new[] { new int[4, 4] }, detailPrototypes = new[] { new DetailPrototype() },
                 splatPrototypes = new[] { new SplatPrototype(), new SplatPrototype(), new SplatPrototype() },
-                treeInstances = new[] { new TreeInstance { position = new Vector3(0.2f, 0, 0.7f) } }
+                treeInstances = new[] { new TreeInstance { position = new Vector3(0.2f, 0.592f, 0.7f) } }
             };
             for (int y = 0; y < 5; y++)
                 for (int x = 0; x < 5; x++) d.heights[y, x] = (y * 5 + x) / 25f;

@@ -3,7 +3,7 @@ using System.Linq;
 using Assets.MultiAudioListener;
 using UnityEngine;
 
-// Machines (issue 5): the mech prefabs for p_playerController.machineWorks and the ProjectilePool with the rounds they fire.
+// Machines: the mech prefabs for p_playerController.machineWorks and the ProjectilePool with the rounds they fire.
 // Striker: dash, saiga/groza stowage, blade, cable. Bulwark: shield, rocket pod, flash and mine launchers, autocannon.
 // Howitzer: hover (slide, overdrive), mortars, machine gun. Layers: 8 units, 9 rounds and shells, 2 left out of every scan.
 public static partial class Scenes

@@ -1,7 +1,7 @@
 using System.Linq;
 using UnityEngine;
 
-// Scene `mission` (issue 7): mission rules, a bomber dropping the players, a killField, an outpost to protect, and the
+// Scene `mission`: mission rules, a bomber dropping the players, a killField, an outpost to protect, and the
 // "Navy" units to destroy: tank, truck, turret, and a NanjouReika group of a battleship and a helicopter. No aiManager:
 // every AI part runs itself.
 public static partial class Scenes

@@ -40,9 +40,16 @@ namespace UnityEngine
 
     public enum CursorLockMode { None = 0, Locked = 1 }
 
+    // Says when its lock state changes.
     public static class Cursor
     {
-        public static CursorLockMode lockState { get; set; }
+        static CursorLockMode mode;
+
+        public static CursorLockMode lockState
+        {
+            get => mode;
+            set { if (value != mode) Debug.Log("cursor: " + value); mode = value; }
+        }
         public static bool visible { set { } }
     }
 

@@ -13,12 +13,16 @@ namespace UnityEngine
     public struct TreeInstance
     {
         public Vector3 position;
+
+        public override string ToString() => position.ToString();
     }
 
     public class SplatPrototype
     {
         public Texture2D texture;
         public Vector2 tileSize = new Vector2(15, 15);
+
+        public override string ToString() => texture ? texture.name : "null";
     }
 
     public class DetailPrototype { }

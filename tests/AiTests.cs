@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 6 in scene `arena`: the AI mech and aiManager, health bars, colour schemes, terrain and skybox cycling.
+// Scene `arena`: the AI mech and aiManager, health bars, colour schemes, terrain and skybox cycling.
 public class AiTests : TestHost
 {
     static aiManager M => aiManager.AImanager;

@@ -25,7 +25,7 @@ public class ArenaTests : TestHost
         var gun = (d_wep_Gun)P(1).co.GetComponentInChildren<WeaponSelector>().selectedWep;
         var audio = gun.GetComponent<Assets.MultiAudioListener.MultiAudioSource>();
         Assert.True(gun.loopaudio && audio.IsPlaying);
-        Run("tap Escape");
+        Assert.Contains("cursor: None", Run("tap Escape"));
         Assert.Equal(0, Time.timeScale);
         Assert.True(g_GameManager.gm.gamemanagerUI.activeInHierarchy);
         Assert.False(audio.IsPlaying);

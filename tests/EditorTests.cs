@@ -46,6 +46,9 @@ public class EditorTests : TestHost
         Assert.Equal("terrainCamLoc", cam.transform.parent.name);
         Assert.Equal(new Vector3(25, 25, 25), cam.transform.parent.parent.localPosition);
         Assert.InRange(cam.transform.parent.parent.localEulerAngles.y, 1.5f, 2.5f);
+
+        Run("click \"TileEntry(Clone)[2]\"");
+        Assert.Equal(Entry("Forest").tile.camLoc, cam.transform.parent);
     }
 
     [Fact]

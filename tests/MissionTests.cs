@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 7, scene `mission`: mission rules, the bomber and killField, tank, truck, turret, helicopter, battleship.
+// Scene `mission`: mission rules, the bomber and killField, tank, truck, turret, helicopter, battleship.
 public class MissionTests : TestHost
 {
     static d_Materiel Mat(string path) => Get(path).GetComponent<d_Materiel>();

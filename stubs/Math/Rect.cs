@@ -1,4 +1,6 @@
 // Stands in for UnityEngine.Rect.
+using System;
+
 namespace UnityEngine
 {
     public struct Rect
@@ -6,5 +8,7 @@ namespace UnityEngine
         public float x, y, width, height;
 
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+
+        public override string ToString() => FormattableString.Invariant($"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})");
     }
 }

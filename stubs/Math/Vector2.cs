@@ -10,5 +10,6 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public float magnitude => (float)Math.Sqrt(x * x + y * y);
+        public override string ToString() => FormattableString.Invariant($"({x:F2}, {y:F2})");
     }
 }
