@@ -2,12 +2,15 @@ using System.Linq;
 using UnityEngine;
 
 // Scene `mission`: mission rules, a bomber dropping the players, a killField, an outpost to protect, and the
-// "Navy" units to destroy: tank, truck, turret, and a NanjouReika group of a battleship and a helicopter. No aiManager:
-// every AI part runs itself.
+// "Navy" units to destroy: tank, truck, turret, and a NanjouReika group of a battleship and a helicopter whose guns a c_FCS
+// turns. An aiManager drives their AI parts each Update; the tank's ai_Tank runs itself.
 public static partial class Scenes
 {
     static partial void BuildMission()
     {
+        var ai = Add<aiManager>(Obj("AIManager"));
+        ai.aiRunner = aiManager.AIRunner.updatefrommanager;
+        ai.detect = ai.aim = ai.move = ai.heli = ai.fcs = ai.shoot = true;
         var gm = BuildGameManager(300);
         var canvas = gm.GetComponentInChildren<Canvas>(true).transform;
         var r = Add<r_Mission>(Obj("Rules", gm.transform));
@@ -201,11 +204,16 @@ public static partial class Scenes
         Add<Rotator>(Obj("Rotor", c.transform, Vector3.up * 2.5f)).rotation = new Vector3(0, 720, 0);
         var guns = new[] { ("MGL", -0.2f, "Bullet"), ("MGR", 0.2f, "Bullet"), ("RocketL", -0.4f, "Rocket"), ("RocketR", 0.4f, "Rocket") }
             .Select(g => MGun(g.Item1, c.subrot, new Vector3(g.Item2, 1, 3), g.Item3, 20, 10, g.Item3 == "Bullet")).ToArray();
+        var fcs = Add<c_FCS>(Obj("FCS", c.subrot, Vector3.up));
+        fcs.aimLoc = fcs.transform;
+        fcs.fcsTarget = Obj("FCSTarget", fcs.transform).transform;
+        fcs.layerMask = ShotMask;
+        fcs.wepslookat = true;
         GShoot(h.gameObject, guns[0], aiB_Shoot.Button.lb);
         GShoot(h.gameObject, guns[2]);
         var hm = Add<aiB_MoveHeli>(h.gameObject);
         hm.runself = true;
-        hm.hoverheight = 15;
+        hm.hoverheight = 8;
         hm.moveTarget = Obj("MoveTarget", h.transform).transform;
         hm.checkdirs = GBumpers(c.transform, 1, 3);
         return ai.gameObject;

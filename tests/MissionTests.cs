@@ -59,7 +59,7 @@ public class MissionTests : TestHost
     }
 
     // J36: dies only on landing (here on the battleship parked under it, which the ground holds), drops, respawns, hovers
-    // over its move target, fires by bumpers, falls while shocked.
+    // over its move target, fires by bumpers.
     [Fact]
     public void HelicopterDiesOnLandingHoversFiresAndFalls()
     {
@@ -85,13 +85,47 @@ public class MissionTests : TestHost
         P(1).co.transform.position = new Vector3(18, 0, 75);
         Run("run 450");
         var p = h.transform.position;
-        Assert.InRange(p.y, 13.5f, 15);
+        Assert.InRange(p.y, 6.5f, 8);
         Assert.InRange(new Vector2(p.x - 15, p.z - 50).magnitude, 0, 2);
         Assert.True(h.mgL.currAmmo < 20 || h.rkL.currAmmo < 20);
+    }
 
-        h.GetShocked(1);
-        Run("run 40");
-        Assert.True(h.stunned && h.transform.position.y < p.y - 1);
+    // J34: the aiManager drives the helicopter's mover and its c_FCS, which turns the guns at what its sight line hits; a
+    // player's cable reaches it and it falls (J26, J36); the body's scripts leave the lists when it dies and come back once
+    // when it respawns.
+    [Fact]
+    public void ManagerDrivesTheHelicopterAndItsFireControl()
+    {
+        Load("mission", "run 10");
+        var m = aiManager.AImanager;
+        var h = One<c_Heli>();
+        var fcs = One<c_FCS>();
+        Assert.Equal(new IAIAddable[] { One<aiB_MoveHeli>() }, m.helis);
+        Assert.Equal(new IAIAddable[] { fcs }, m.FCSs);
+        One<NanjouReika>().terget.position = new Vector3(15, 0, 50);
+        var co = P(1).co;
+        co.transform.position = new Vector3(15, 0, 44);
+        co.transform.rotation = Quaternion.identity;
+        co.rgbdy.velocity = Vector3.zero;
+        Run(Tap("DPadDown") + "pad 1 RightStickY 1\nrun 28\npad 1 RightStickY 0\nrun 30");
+        Vector3 t = fcs.fcsTarget.position;
+        Assert.InRange(fcs.currTargetDist, 1, 100);
+        Assert.Equal(fcs.currTargetDist, Vector3.Distance(t, fcs.aimLoc.position), 2);
+        Assert.All(fcs.wep, g => Assert.InRange(Vector3.Angle(g.transform.forward, t - g.transform.position), 0, 0.1f));
+
+        Assert.Contains("Cable:Retracting", Run(Tap("RightBumper") + "run 40"));
+        Run("run 30");
+        Assert.True(h.stunned && h.transform.position.y < 6);
+
+        int all = m.allAIScripts.Count;
+        h.materiel.InstaKill();
+        Run("run 100");
+        Assert.False(h.gameObject.activeSelf);
+        Assert.Empty(m.FCSs);
+        Assert.Equal(all - 2, m.allAIScripts.Count);
+        Run("send Heli/Body c_Heli Respawn");
+        Assert.Equal(new IAIAddable[] { fcs }, m.FCSs);
+        Assert.Equal(all, m.allAIScripts.Count);
     }
 
     // J37: the tank targets the nearest player, turns its turret and drives; truck and turret move, aim, fire, die, respawn
