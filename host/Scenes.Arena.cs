@@ -83,6 +83,7 @@ public static partial class Scenes
         var player = BuildPlayer(BuildMachines());
         var gm = Add<g_GameManager>(Obj("GameManager"));
         gm.origPlayerController = player.gameObject;
+        gm.cursorOughtBeLocked = true;
         var canvas = Add<Canvas>(Obj("Canvas", gm.transform)).transform;
         var menu = (gm.gamemanagerUI = Obj("PauseMenu", canvas)).transform;
         AButton(menu, "BackToMain", gm.BackToMain);
