@@ -114,17 +114,19 @@ public static partial class Scenes
     {
         var ai = Add<ai_Tank>(Obj("Tank", null, new Vector3(-15, 0, 0)));
         ai.faction = "Navy";
-        ai.shouldmove = true;
+        ai.shouldmove = ai.shouldattack = ai.usecannon = ai.usemg = true;
         ai.moveTarget = Obj("TankTarget", null, new Vector3(-5, 0, -15)).transform;
         var t = GBody<c_Tank>("Body", ai.transform, new Vector3(3, 1.5f, 5));
         t.mainrot = t.camMount.parent;
         t.subrot = t.camMount;
+        t.inheritturret = false;
         (t.minRot, t.maxRot) = (10, -30);
         t.explosion = K("Blast");
         MGun("Cannon", t.subrot, new Vector3(0, 1, 2), "Rocket", 1, 20, false);
         MGun("MG", t.subrot, new Vector3(0.3f, 1, 2), "Bullet", 50, 5, true);
         ai.baseObject = t.transform;
         ai.rotationObject = t.subrot;
+        ai.tc = t;
         return ai.gameObject;
     }
 

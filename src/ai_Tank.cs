@@ -121,7 +121,7 @@ public class ai_Tank : aiBase
 			targetdist = Vector3.Distance (targetedMateriel.transform.position, transform.position);
 			if (targetdist > seekrange || !targetedMateriel.gameObject.activeInHierarchy) 
 			{
-				targetedMateriel = null;
+				SetTarget (null);
 			}
 
 		} 
@@ -221,6 +221,36 @@ public class ai_Tank : aiBase
 
 		if (shouldattack) 
 		{
+			if (usecannon)
+			{
+				co.bumpR = tc.cannon.rechambered && (targettraveldist <= attackthreshold || targetdist <= tooclose);
+			}
+			if (usemg)
+			{
+				if (firingmg)
+				{
+					if (currmgburst > 0)
+					{
+						co.bumpL = true;
+						currmgburst -= Time.deltaTime;
+					}
+					else
+					{
+						co.bumpL = false;
+						currmgburstdelay = mgburstdelay;
+						firingmg = false;
+					}
+				}
+				else if (currmgburstdelay > 0)
+				{
+					currmgburstdelay -= Time.deltaTime;
+				}
+				else
+				{
+					currmgburst = mgburstdura;
+					firingmg = true;
+				}
+			}
 		}
 	}
 }

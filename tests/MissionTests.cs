@@ -158,15 +158,32 @@ public class MissionTests : TestHost
         }
     }
 
-    // With no player in range the tank drives onto its move target, whatever its turret's pitch.
+    // While its turret aims at player 1, the tank drives onto its move target.
     [Fact]
     public void TankClosesOnItsMoveTarget()
     {
         Load("mission");
+        Run("run 200");
+        Assert.Equal(P(1).materiel, EngineLoop.All<ai_Tank>().First().targetedMateriel);
+        Assert.InRange(Vector3.Distance(One<c_Tank>().transform.position, Get("TankTarget").position), 0, 10);
+        Run("run 200");
+        Assert.InRange(Vector3.Distance(One<c_Tank>().transform.position, Get("TankTarget").position), 0, 2);
+    }
+
+    // The tank's cannon and MG hit player 1; once player 1 leaves its range it drops the target and lets go of both.
+    [Fact]
+    public void TankFiresAtPlayerInRangeAndLetsGoWhenOutOfRange()
+    {
+        Load("mission");
+        Run("run 200");
+        Assert.Contains(Log(), l => l.StartsWith("Tank> ") && l.Contains("rocket >Player1"));
+        Assert.Contains(Log(), l => l.StartsWith("Tank> ") && l.Contains("bullet >Player1"));
+        var t = One<c_Tank>();
+        Assert.True(t.bumpL);
         P(1).co.transform.position = new Vector3(100, 0, -100);
-        Run("run 300");
+        Run("run 1");
         Assert.Null(EngineLoop.All<ai_Tank>().First().targetedMateriel);
-        Assert.InRange(Vector3.Distance(One<c_Tank>().transform.position, Get("TankTarget").position), 0, 1);
+        Assert.False(t.bumpL || t.bumpR);
     }
 
     // J38: the radar aims every turret; losing the engine slows the ship and costs hull; death keeps exploding; NanjouReika steers.
