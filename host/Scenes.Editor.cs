@@ -60,7 +60,8 @@ public static partial class Scenes
         }
 
         var tcObj = Obj("TerrainCreator", mm.transform);
-        // Added first: its Awake finds the creator that the creator's Awake paints through.
+        var tc = Add<TerrainCreator>(tcObj);
+        tc.prioritizeLargeTiles = true;
         var tt = Add<TerrainTexture>(tcObj);
         tt.TerrainTextures = new[] { "Temperate", "Desert", "Arctic", "Volcanic" }.Select(n => new TerrainTexture.TextureAndSizeArray
         {
@@ -68,8 +69,6 @@ public static partial class Scenes
             array = new[] { "Grass", "Rock", "Sand" }.Select((s, i) => new TerrainTexture.TextureAndSize
                 { texture = new Texture2D { name = n + " " + s }, size = 10 + i * 5 }).ToArray()
         }).ToArray();
-        var tc = Add<TerrainCreator>(tcObj);
-        tc.prioritizeLargeTiles = true;
 
         // Kept disabled, as the editor has no terrain cycling; the mission manager still reaches it.
         var tmObj = Obj("TerrainManager", tcObj.transform);

@@ -1,8 +1,9 @@
 /*
  * Editor context-menu tool that rotates a terrain's heights, splat maps, trees and detail layers
  * ninety degrees in place. Each grid is read whole, copied into a new array with source [i, j]
- * moved to [(size − 1) − j, i], then written back. Tree positions are normalised, so the same turn
- * maps (x, z) to (1 − z, x), and their heights are resampled from the already rotated heightmap.
+ * moved to [(size − 1) − j, i], then written back. Grids are indexed [z, x] and tree positions are
+ * normalised, so the same turn maps a tree's (x, z) to (z, 1 − x), and their heights are resampled
+ * from the already rotated heightmap.
  */
 using UnityEngine;
 
@@ -45,8 +46,8 @@ public class RotateTerrain : MonoBehaviour {
 
         TreeInstance[] treeInstances = tData.treeInstances;
         for (i = 0; i < treeInstances.Length; i++) {
-            // Example: a tree at x 0.2, z 0.7 moves to x 0.3, z 0.2.
-            treeInstances[i].position = new Vector3(1 - treeInstances[i].position.z, 0, treeInstances[i].position.x);
+            // Example: a tree at x 0.2, z 0.7 moves to x 0.7, z 0.8.
+            treeInstances[i].position = new Vector3(treeInstances[i].position.z, 0, 1 - treeInstances[i].position.x);
             // GetInterpolatedHeight gives a world height, so dividing by size.y returns the
             // normalised 0 to 1 value tree positions use.
             treeInstances[i].position.y = tData.GetInterpolatedHeight(treeInstances[i].position.x, treeInstances[i].position.z) / terrSize.y;

@@ -52,7 +52,7 @@ public class SetPosByRaycast : MonoBehaviour {
         Debug.DrawLine(transform.position,t.position, color);                    
     }
     void OnDrawGizmos() {
-        if (drawgizmo) {
+        if (drawgizmo && t != null) {
             DrawLine(Color.white);
         }
     }

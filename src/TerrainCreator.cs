@@ -27,7 +27,6 @@ public class TerrainCreator : MonoBehaviour {
 	void Awake() {
 		terrainTexturizer = GetComponentInChildren<TerrainTexture>();
 		schemeSwitcher = GetComponentInChildren<ColorSchemeSwitcher>(true);
-		terrainTexturizer.PaintTerrains();
 	}
 	void OnEnable() {
 	}
@@ -90,6 +89,8 @@ public class TerrainCreator : MonoBehaviour {
 					singleTilesList.Add(tt);
 				}
 			}
+		} else {
+			multiTilesList.AddRange(terrainTilesList);
 		}
 
 	}
@@ -106,7 +107,7 @@ public class TerrainCreator : MonoBehaviour {
 
 	void IterateLocsAndPlaceTerrains() {
 		//for each loc
-		for (int iter = 0; iter < tilescountX * tilescountZ; iter++) { //finite loops
+		for (int iter = 0; iter < tilescountX * tilescountZ + terrainTilesList.Count; iter++) { //finite loops
 			if (openLocs.Count == 0) { //if no locs remain, exit loop
 				break;
 			}

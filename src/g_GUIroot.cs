@@ -53,6 +53,7 @@ public class g_GUIroot : MonoBehaviour {
             (Screen.height / 2) + buttonPosVert[i],
             buttonWidth, buttonHeight), buttonText[i]))
         {
+            rungui = false;
             sliderpanel.gameObject.SetActive(true);
             StartCoroutine(this.loadsceneasync(this.sceneName[i]));
         }

@@ -199,7 +199,7 @@ public class g_GameManager : MonoBehaviour {
     {
 
         if (s == "+") { storedTimeScale += timeFactor; }
-        if (s == "-") { storedTimeScale -= timeFactor; }
+        if (s == "-") { storedTimeScale = Mathf.Max(0, storedTimeScale - timeFactor); }
         if (s == "R") { storedTimeScale = 1; }
         storedTimeScale = Mathf.Round(storedTimeScale * 100f) / 100;
         timeScaleText.text = "Timescale set to " + storedTimeScale;

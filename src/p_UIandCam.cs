@@ -249,7 +249,7 @@ public class p_UIandCam : MonoBehaviour {
                 if (blackscreenrecoveryprogress >= blackscreenrecoverydura)
                 {
                     blackscreen = recoveringblackscreen = false;
-                    blindScreen.color = Color.clear;
+                    blindScreen.color = (blinded || recovering) ? blindColor : Color.clear;
                 }
             }
         }

@@ -24,6 +24,7 @@ public class EditorTests : TestHost
     public void EditorFramesSeedsAndGenerates()
     {
         string o = Load("editor", "run 1");
+        Assert.DoesNotContain("Exception", o);
         Assert.Contains("Canvas/TilesText: tiles: 10x10z", o);
         Assert.Contains("Canvas/BiomeText: Temperate", o);
         Assert.Contains("Canvas/SkyboxText: Day", o);
@@ -71,6 +72,7 @@ public class EditorTests : TestHost
             Random.InitState(seed);
             Press("Hills", 1);
             Press("Forest", 1);
+            Press("Fortress", 1);
             Run(Mm + "GenerateTerrain\nrun 1");
             var built = Built();
             Assert.Equal(new[] { "Forest(Clone)", "Hills(Clone)" }, built.Select(t => t.name).OrderBy(n => n));
@@ -78,7 +80,7 @@ public class EditorTests : TestHost
         }
     }
 
-    // J40: R builds the map anew; switching or setting the paint repaints terrains and, for the first three, machines.
+    // J40: R builds the map anew (large tiles first or not); switching or setting the paint repaints terrains and, for the first three, machines.
     [Fact]
     public void CreatorRegeneratesAndRepaints()
     {
@@ -86,6 +88,7 @@ public class EditorTests : TestHost
         Press("Forest", 1);
         Run(Mm + "GenerateTerrain\nrun 1");
         var first = Built();
+        EngineLoop.All<TerrainCreator>().Single().prioritizeLargeTiles = false;
         Run("tap R\nrun 1");
         Assert.All(first, t => Assert.True(t == null));
         Assert.Equal(4, Built().Length);
@@ -121,9 +124,9 @@ public class EditorTests : TestHost
         Assert.Equal(a[1, 3, 1], d.alphamaps[0, 1, 1]);
         Assert.Equal(det[0, 3], d.detailLayers[0][0, 0]);
         Vector3 tree = d.treeInstances[0].position;
-        Assert.Equal(0.3f, tree.x, 4);
-        Assert.Equal(0.2f, tree.z, 4);
-        Assert.Equal(d.GetInterpolatedHeight(0.3f, 0.2f) / 20, tree.y, 4);
+        Assert.Equal(0.7f, tree.x, 4);
+        Assert.Equal(0.8f, tree.z, 4);
+        Assert.Equal(0.592f, tree.y, 4);
         Run(rotate + rotate + rotate);
         Assert.Equal(h, d.heights);
         Assert.Equal(a, d.alphamaps);
