@@ -333,6 +333,7 @@ public static partial class Scenes
         m.legShield = MShield("LegShield", Obj("LegShieldMount", m.transform, Mv(0, 1.3f, 0.8f)).transform, Vector3.zero, Mv(0.8f, 0.4f, 0.1f)).transform;
         var pod = MGun("RocketPod", w.transform, Mv(0.8f, 1.6f, 0.3f), "Rocket", 6, 3, false);
         pod.sequentialbarrels = true;
+        pod.muzzleFlash.transform.SetParent(pod.transform); // every child of its Spawn is a barrel
         for (int i = 0; i < 3; i++) Obj("Tube" + i, pod.Spawn, Mv(0.15f * i - 0.15f, 0, 0));
         var cannon = MGun("Autocannon", w.transform, Mv(0.8f, 1.1f, 0.3f), "Bullet", 20, 3, true);
         cannon.Shell = K("Shell").GetComponent<Rigidbody>();

@@ -68,7 +68,7 @@ public class Exploding : MonoBehaviour
         else
         {
             triggerTimer -= Time.deltaTime;
-            if (triggerTimer <= 0)
+            if (triggerTimer <= 0 && !explodedOrdnance)
             {
                 DealDamage();
             }

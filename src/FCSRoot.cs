@@ -55,6 +55,7 @@ public class FCSRoot : MonoBehaviour
 
             if (checkTarget && checkdist == currclose)
             {
+                targetInSights = TargetInSights.neutral;
                 currtargetdd = hit[i].collider.GetComponentInParent<DamageDealer>();
                 if (currtargetdd != null)
                 {

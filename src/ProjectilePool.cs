@@ -169,7 +169,7 @@ public class ProjectilePool : MonoBehaviour
 	DestroyObjOnDura dO;
     private void Update()
     {
-        for (int i = 0; i < destroyObjs.Count; i++)
+        for (int i = destroyObjs.Count - 1; i >= 0; i--)
         {
             dO = destroyObjs[i];
             dO.dura -= Time.deltaTime;

@@ -61,7 +61,7 @@ public class RaycastProjectile : MonoBehaviour
     private void Awake()
     {
         antiMateriel = GetComponent<d_antiMateriel>();
-        thiscol = GetComponentInChildren<CapsuleCollider>();
+        thiscol = GetComponentInChildren<Collider>();
         if (thiscol.GetType() == typeof(CapsuleCollider))
         {
             capsule = true;
@@ -153,6 +153,7 @@ public class RaycastProjectile : MonoBehaviour
             {
                 ProjectilePool.pool.PseudoDestroy(gameObject);
                 ClearEmitters();
+                return;
             }
         }
         currentpos = transform.position;
@@ -190,6 +191,7 @@ public class RaycastProjectile : MonoBehaviour
         if (capsule)
         {
             hits = Physics.SphereCastAll(thiscol.transform.position, colradius, normalizeddirection, mod, layermask, QueryTriggerInteraction.Ignore);
+            Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
         }
         if (hits.Length > 0)
         {

@@ -129,7 +129,8 @@ public class WeaponSelector : FCSRoot
     }
     /// <summary>
     /// Steps through the weapons with wrap-around. For example, with 4 weapons, up from 3 gives 0
-    /// and down from 0 gives 3. The switch sound plays even when the switch is refused.
+    /// and down from 0 gives 3. An index that SwitchWep(int) refuses is stepped over, so wepNum
+    /// keeps naming the selected weapon. The switch sound plays once, even when nothing changes.
     /// </summary>
     public void SwitchWep(bool up)
     {
@@ -150,6 +151,11 @@ public class WeaponSelector : FCSRoot
             }
         }        
         SwitchWep(wepNum);
+        if (selectedWep != wep[wepNum])
+        {
+            SwitchWep(up);
+            return;
+        }
         audiosource.Play();
     }
     public void SwitchWep(int i)

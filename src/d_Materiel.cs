@@ -184,6 +184,10 @@ public class d_Materiel : MonoBehaviour
 	public void materielTakeDirectDamage(float percent)
 	{
         hull -= percent;
+        if (hull < 1)
+        {
+            Die();
+        }
         UpdateGlobalHealthbars();
     }
 

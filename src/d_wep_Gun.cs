@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 public class d_wep_Gun : Weapon {
@@ -62,7 +63,7 @@ public class d_wep_Gun : Weapon {
 		loopaudio = audioSource.Loop;
 		ResetWep();
 		if (sequentialbarrels) {
-			seqbarrels = Spawn.GetComponentsInChildren<Transform>();
+			seqbarrels = Spawn.GetComponentsInChildren<Transform>().Where(t => t != Spawn).ToArray();
 		}
 	}
 
@@ -161,7 +162,7 @@ public class d_wep_Gun : Weapon {
 	void ReMag() {
 		if (shellLoader) {return;}
 		remagProgress -= Time.deltaTime;
-		if( remagProgress <= 1) {
+		if( remagProgress <= 0) {
 			remagging = false;
 			currAmmo = magsize;
 			internalmagcount -= 1;
@@ -219,6 +220,7 @@ public class d_wep_Gun : Weapon {
 		}
 		for (int n = 0; n < multishot; n++) {
 			Vector3 appliedrot = Spawn.transform.rotation.eulerAngles;
+			Vector3 spawnpos = Spawn.position;
 			if (inacc != 0) {
 				appliedrot.x += Random.Range(-inacc, inacc);
 				appliedrot.y += Random.Range(-inacc, inacc);
@@ -229,13 +231,14 @@ public class d_wep_Gun : Weapon {
 				Quaternion cacherot = Spawn.transform.rotation;
 				Spawn.transform.position += Spawn.transform.up * widebarrel;
 				Spawn.RotateAround(cachepos, Spawn.transform.forward, Random.Range(0,360));
+				spawnpos = Spawn.position;
 				Spawn.transform.position = cachepos;
 				Spawn.transform.rotation = cacherot;
 			}
 			
 			spawnrot = Quaternion.Euler(appliedrot);
 			
-			GameObject bul = ProjectilePool.pool.PseudoInstantiate(projectile.gameObject, Spawn.position, spawnrot, true,myDamageDealer);
+			GameObject bul = ProjectilePool.pool.PseudoInstantiate(projectile.gameObject, spawnpos, spawnrot, true,myDamageDealer);
 			Rigidbody asdf = bul.GetComponent<Rigidbody>();
 			RaycastProjectile rp = asdf.GetComponent<RaycastProjectile>();
 			rp.velomod = velomod;

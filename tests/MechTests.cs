@@ -105,6 +105,9 @@ public class MechTests : TestHost
         Assert.Equal(30, Mover(1).turnRate);
         Run(Tap("DPadDown"));
         Assert.Equal(1, W(1).wepNum);
+        // Stepping up from weapon 3 passes over the blocked fourth.
+        Assert.Contains("RocketPod:", Run(Tap("DPadLeft") + Tap("Y")));
+        Assert.Equal(0, W(1).wepNum);
         Run(Tap("A") + "run 160");
         Assert.Equal(10, Mover(1).topSpeedH);
         Assert.Equal(310, M(1).shieldMount.localEulerAngles.y, 0);
@@ -143,6 +146,8 @@ public class MechTests : TestHost
         Quaternion kick = saiga.recoiler.localRotation;
         string o = Run("pad 1 RightBumper\nrun 1");
         Assert.Equal(6, Live("Pellet"));
+        // One pellet leaves the muzzle, the others a wide barrel's offset around it.
+        Assert.Equal(5, EngineLoop.All<RaycastProjectile>().Count(r => r.gameObject.activeInHierarchy && Mathf.Abs(Vector3.Distance(r.startpos, saiga.Spawn.position) - saiga.widebarrel) < 0.01f));
         Assert.Equal(1, Live("Shell"));
         Assert.NotEqual(kick, saiga.recoiler.localRotation);
         o += Run("run 30");
@@ -156,13 +161,17 @@ public class MechTests : TestHost
         o = Run(Tap("X") + Runs(22, 5));
         Assert.Contains("Groza-Reloading:3(4>3)", o);
         Assert.Contains("Groza-Reloading:2(4>3)", o);
-        Assert.Contains("Groza:30/3", o);
+        Assert.DoesNotContain("Groza:30/3", o);
+        Assert.Contains("Groza:30/3", Run(Runs(9, 5)));
         Run("run 500");
         Assert.Equal(0, Live("Shell"));
 
         Run(Switch(1));
         var pod = (d_wep_Gun)W(1).selectedWep;
-        o = Run(Tap("RightBumper") + "run 25\n" + Tap("RightBumper") + "run 1");
+        Vector3 mid = pod.Spawn.position;
+        Run(Tap("RightBumper"));
+        Assert.Equal(0.15f, Vector3.Distance(mid, One<RaycastProjectile>().startpos), 2); // from the left tube
+        o = Run("run 25\n" + Tap("RightBumper") + "run 1");
         Assert.Equal(2, pod.currbarrel);
         Assert.Contains("RocketPod:4/3", o);
 
@@ -205,10 +214,12 @@ public class MechTests : TestHost
         var mine = One<Exploding>();
         Assert.True(mine.mine);
         Assert.False(mine.triggered);
+        // Sped up, so that frames hold several physics steps: it deals its damage once.
+        Run("key T\n" + string.Concat(Enumerable.Repeat("tap Equals\n", 40)) + "up T");
         M(2).transform.position = mine.transform.position + Vector3.right * 2;
-        Run("run 30");
+        Run("run 10");
         Assert.True(mine.triggered);
-        Assert.Contains("Hull:67/100", Run("run 30"));
+        Assert.Contains("Hull:67/100", Run("run 20\nkey T\ntap R\nup T"));
         Assert.True(!mine);
 
         M(2).transform.position += M(2).transform.right * 30;

@@ -175,7 +175,8 @@ public class MissionTests : TestHost
     public void TankFiresAtPlayerInRangeAndLetsGoWhenOutOfRange()
     {
         Load("mission");
-        Run("run 200");
+        P(1).materiel.invuln = true; // alive when the cannon's second round, 3 s on, hits
+        Run("run 250");
         Assert.Contains(Log(), l => l.StartsWith("Tank> ") && l.Contains("rocket >Player1"));
         Assert.Contains(Log(), l => l.StartsWith("Tank> ") && l.Contains("bullet >Player1"));
         var t = One<c_Tank>();
