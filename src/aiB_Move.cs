@@ -106,8 +106,6 @@ public class aiB_Move : MonoBehaviour, IAIAddable {
    moveInput.Normalize();
   }
 
-  var didimodify = moveInput.magnitude > 1; //mod below could change the value, so we have to note it.
-
   if(moveInput.z > 0) // here's your fix for alternate moving left and right
   {
    if(dirchecks[0])
@@ -131,7 +129,7 @@ public class aiB_Move : MonoBehaviour, IAIAddable {
    }
   }
 
-  if(didimodify)
+  if(moveInput.magnitude > 1) //the mod above can push it past one again
   {
    moveInput.Normalize();
   }

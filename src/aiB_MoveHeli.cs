@@ -32,7 +32,7 @@ public class aiB_MoveHeli : aiB_Move, IAIAddable {
  {
   intentheight = moveTarget.position.y + hoverheight;
 
-  disttomovetarget = Vector3.Distance (moveTarget.position + Vector3.up * intentheight, baseObject.position);
+  disttomovetarget = Vector3.Distance (moveTarget.position + Vector3.up * hoverheight, baseObject.position);
   if (shouldmove && disttomovetarget > closeenough) {
    MoveToTarget ();
   } else {

@@ -80,7 +80,7 @@ public class aiB_StrafeTarget : MonoBehaviour, IAIAddable
   {
    float dist = Vector3.Distance(mover.moveTarget.position, tt.position);
    mover.moveTarget.LookAt(tt.transform);
-   mover.moveTarget.Translate(mover.moveTarget.forward * decayrate * truetime/dist);
+   mover.moveTarget.Translate(Vector3.forward * decayrate * truetime/dist);
    mover.moveTarget.RotateAround(tt.position, Vector3.up, spinrate * truetime);
   }
 

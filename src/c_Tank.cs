@@ -74,7 +74,7 @@ public class c_Tank : ControlledObj {
         lsy = dir.z;
         lsx = dir.x;
 
-        rgbdy.MoveRotation(rgbdy.rotation * Quaternion.Euler(transform.up * baseRotSpeed * lsx * Time.deltaTime));
+        rgbdy.MoveRotation(rgbdy.rotation * Quaternion.Euler(Vector3.up * baseRotSpeed * lsx * Time.deltaTime));
 
         rgbdy.MovePosition(transform.position + transform.forward * lsy * moveSpeed * Time.deltaTime);
     }

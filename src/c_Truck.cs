@@ -61,7 +61,7 @@ public class c_Truck : ControlledObj {
     }
 
     void MoveTruck() {
-        rgbdy.MoveRotation(rgbdy.rotation * Quaternion.Euler(transform.up * baseRotSpeed * lsx * Time.deltaTime * lsy));
+        rgbdy.MoveRotation(rgbdy.rotation * Quaternion.Euler(Vector3.up * baseRotSpeed * lsx * Time.deltaTime * lsy));
         rgbdy.MovePosition(transform.position + transform.forward * lsy * moveSpeed * Time.deltaTime);
     }
 

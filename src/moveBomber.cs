@@ -40,7 +40,7 @@ public class moveBomber : MonoBehaviour
 
     void FixedUpdate()
     {
-        transform.Translate(transform.forward * speed * Time.deltaTime);
+        transform.Translate(Vector3.forward * speed * Time.deltaTime);
         if(transform.position.z>travelrange)
         {
             gameObject.SetActive(false);

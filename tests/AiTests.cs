@@ -97,6 +97,14 @@ public class AiTests : TestHost
         d.TargetAcquisitions(d.transform);
         Assert.Same(P(1).materiel, d.targetedMateriel);
         Assert.Contains(P(2), d.allydd);
+        // A decaying orbit draws the move target straight at the target.
+        var s = One<aiB_StrafeTarget>();
+        s.decayingorbit = s.tillos = true;
+        s.spinrate = 0;
+        Vector3 from = s.mover.moveTarget.position;
+        s.FixedCall(0.02f);
+        s.FixedCall(0.02f);
+        Assert.Equal(0, Vector3.Angle(s.mover.moveTarget.position - from, d.targetedMateriel.transform.position - from), 1);
     }
 
     // Predictive aim leads a moving target by its last step times its distance, and gives that point to the shooter.
