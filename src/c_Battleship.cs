@@ -105,7 +105,7 @@ public class c_Battleship : ControlledObj
 	void MoveTank ()
 	{
 		rgbdy.MoveRotation (rgbdy.rotation * 
-		                    Quaternion.Euler (transform.up * baseRotSpeed * lsx * Time.deltaTime));
+		                    Quaternion.Euler (Vector3.up * baseRotSpeed * lsx * Time.deltaTime));
 
 		rgbdy.MovePosition (transform.position + 
 		                    (transform.forward * lsy * moveSpeed * Time.deltaTime));

@@ -100,7 +100,7 @@ public class c_Heli : ControlledObj
 	void Move ()
 	{
 		rgbdy.MoveRotation (rgbdy.rotation * 
-		                    Quaternion.Euler (transform.up * baseRotSpeed * rsx * Time.deltaTime));
+		                    Quaternion.Euler (Vector3.up * baseRotSpeed * rsx * Time.deltaTime));
 
         ReturnZeroToOneAsNegOneToPosOne(rt);
         

@@ -365,6 +365,13 @@ public class c_Mech : ControlledObj {
                 overhullplates[i].SetActive(hp >= i);
             }
         }
+        else
+        {
+            for (int i = 0; i < overhullplates.Length; i++)
+            {
+                overhullplates[i].SetActive(false);
+            }
+        }
     }
 
     private void OnTriggerEnter(Collider other)

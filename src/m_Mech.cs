@@ -106,8 +106,8 @@ public class m_Mech : MonoBehaviour
             pseudoVeloLocal -= rb.transform.InverseTransformDirection(worlddashvelo);
         }
         // Steeper ground lowers the cap: a 20 degree slope with a divisor of 5 takes a top speed
-        // of 10 down to 6.
-        affectedTopSpeed = topSpeedH - (slopeangle / slopeSpeedDivisor);
+        // of 10 down to 6, and 50 degrees or more down to 0.
+        affectedTopSpeed = Mathf.Max(0, topSpeedH - (slopeangle / slopeSpeedDivisor));
 
         if (isDashing)
         {
@@ -267,6 +267,8 @@ public class m_Mech : MonoBehaviour
             }
 
             worlddashvelo = worldVelo * dashforce;
+            // The impulse goes into the velocity at once, so the next tick finds it there to remove.
+            rb.velocity += worlddashvelo;
             dashavailable = false;
             currdashremaining = dashdura;
             // The cooldown starts with the dash, so with a 0.5 duration and a delay of 2, the next

@@ -221,6 +221,7 @@ public class aiManager : MonoBehaviour
    heliCounter = 0;
    for(i = 0; i < rejects; i++)
    {
+    if(heliActive >= helis.Count) { heliActive = 0; } //the list may have shrunk since the last call
     asat = helis[heliActive];
     asat.FixedCall(heliFreq);
     heliActive++; if(heliActive >= helis.Count) { heliActive = 0; } 
@@ -239,6 +240,7 @@ public class aiManager : MonoBehaviour
    moveCounter = 0;
    for(i = 0; i < rejects; i++)
    {
+    if(moverActive >= movers.Count) { moverActive = 0; } //the list may have shrunk since the last call
     asat = movers[moverActive];
     asat.FixedCall(moveFreq);
     moverActive++; if(moverActive >= movers.Count) { moverActive = 0; } 

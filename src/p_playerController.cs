@@ -174,7 +174,7 @@ public class p_playerController : DamageDealer
                     rt = 1f;
                 }
 
-                lt += Input.GetAxis("Mouse ScrollWheel");
+                lt = Mathf.Clamp01(lt + Input.GetAxis("Mouse ScrollWheel"));
 
                 rsy = Input.GetAxis("Mouse Y") * mouseSensitivity * reducerBasedOnZoom;
                 rsx = Input.GetAxis("Mouse X") * mouseSensitivity * reducerBasedOnZoom;

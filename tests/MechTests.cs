@@ -46,6 +46,30 @@ public class MechTests : TestHost
         Run("pad 1 LeftStickY 0");
     }
 
+    // Ground too steep to climb stops a mech pushing into it from a standstill; it is not driven backward.
+    [Fact]
+    public void J17_TooSteepGroundStopsWithoutPushingBack()
+    {
+        Arena(0, -30);
+        Transform m = M(1).transform;
+        var wall = new GameObject("Wall").AddComponent<BoxCollider>();
+        wall.size = new Vector3(10, 0.1f, 10);
+        wall.transform.position = m.position + m.forward * 0.83f + Vector3.up * 0.5f;
+        wall.transform.rotation = m.rotation * Quaternion.Euler(-60, 0, 0);
+        Run("pad 1 LeftStickY 1\nrun 2");
+        Assert.Equal(0, Vector3.Dot(M(1).GetComponent<Rigidbody>().velocity, m.forward), 3);
+    }
+
+    // J33 on mouse and keyboard: the wheel zooms within the trigger's range, so scrolling back zooms out at once.
+    [Fact]
+    public void WheelZoomStaysWithinTriggerRange()
+    {
+        Arena();
+        Run("send Player p_playerController SetController 5\naxis Mouse ScrollWheel 0.5\nrun 5\naxis Mouse ScrollWheel -0.5\nrun 1\naxis Mouse ScrollWheel 0\nrun 1");
+        Assert.Equal(0.5f, P(1).co.lt);
+        Assert.Equal(37.5f, P(1).GetComponentInChildren<Camera>().fieldOfView, 3);
+    }
+
     [Fact]
     public void J17_FuelDrainsOneMoreAtFullStickAndEmptyStops()
     {
@@ -61,7 +85,9 @@ public class MechTests : TestHost
     public void J18_DashImpulseToggleAndCountdownOverdriveOnHover()
     {
         Arena(0, -30);
-        Run(Tap("A") + "run 20");
+        Run(Tap("A") + "run 1");
+        Assert.True(M(1).GetComponent<Rigidbody>().velocity.magnitude > 10); // the first tick keeps the whole impulse
+        Run("run 19");
         Assert.True(Mover(1).isDashing);
         Assert.True(M(1).GetComponentInChildren<LegAnimController>().leganimator.GetBool("boostEngagedBool"));
         Assert.True(M(1).GetComponent<Rigidbody>().velocity.magnitude > 10);

@@ -128,6 +128,27 @@ public class MissionTests : TestHost
         Assert.Equal(all, m.allAIScripts.Count);
     }
 
+    // J34: the truck's mover leaves the manager's list, comes back after a few frames and leaves again; whichever mover's
+    // turn it was, the ship's mover is still driven.
+    [Fact]
+    public void MoverLeavingAndComingBackLeavesTheOthersDriven()
+    {
+        for (int n = 1; n <= 5; n++)
+        {
+            Load("mission", "run 10");
+            var truck = Get("Truck").GetComponent<aiB_Move>();
+            var ship = Get("Battleship").GetComponent<aiB_Move>();
+            truck.enabled = false;
+            Run("run " + n);
+            truck.enabled = true;
+            Run("run 5");
+            truck.enabled = false;
+            float before = ship.disttomovetarget;
+            Assert.DoesNotContain("Exception", Run("run 10"));
+            Assert.NotEqual(before, ship.disttomovetarget);
+        }
+    }
+
     // J37: the tank targets the nearest player, turns its turret and drives; truck and turret move, aim, fire, die, respawn
     // (in place: the mission moves nobody).
     [Fact]
