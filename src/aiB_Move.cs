@@ -100,8 +100,6 @@ public class aiB_Move : MonoBehaviour, IAIAddable {
 
  void MoveInputs()
  {
-  var didimodify = moveInput.magnitude > 1; //mod below could change the value, so we have to note it.
-
   if(moveInput.magnitude > 1) //this fixed the drunken shuffle 
   {
    moveInput.y = 0;

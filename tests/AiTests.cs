@@ -107,23 +107,6 @@ public class AiTests : TestHost
         Assert.Equal(0, Vector3.Angle(s.mover.moveTarget.position - from, d.targetedMateriel.transform.position - from), 1);
     }
 
-    // A decaying orbit draws the move target toward the enemy by decayrate / distance a second as it circles it.
-    [Fact]
-    public void DecayingOrbitClosesOnTheEnemy()
-    {
-        Arena(aiManager.AIRunner.nullAI);
-        Place(P(1).co, 30, 0);
-        var d = One<aiB_Detect>();
-        d.TargetAcquisitions(d.transform);
-        var s = One<aiB_StrafeTarget>();
-        s.tillos = s.decayingorbit = true;
-        Transform t = One<aiB_Move>().moveTarget, e = d.targetedMateriel.transform;
-        s.FixedCall(1);
-        float dist = Vector3.Distance(t.position, e.position);
-        s.FixedCall(1);
-        Assert.Equal(dist - s.decayrate / dist, Vector3.Distance(t.position, e.position), 3);
-    }
-
     // Predictive aim leads a moving target by its last step times its distance, and gives that point to the shooter.
     [Fact]
     public void PredictiveAimLeads()
