@@ -28,10 +28,8 @@ public class SetParentTransform : MonoBehaviour
         transform.SetParent(parent);
         if (resetTransform)
         {
-            Transform trans = transform;
-            Vector3 zero = Vector3.zero;
-            transform.localEulerAngles = zero;
-            trans.localPosition = zero;
+            transform.localEulerAngles = Vector3.zero;
+            transform.localPosition = Vector3.zero;
         }
     }
 }

@@ -56,8 +56,7 @@ public class aiB_MoveHeli : aiB_Move, IAIAddable {
   moveInput = vh;
   co.lsx = vh.x;
   co.lsy = vh.z;
-  var newrt = Mathf.Clamp(intentheight - co.transform.position.y, 0.1f, 1f);
-  co.rt = newrt;
+  co.rt = Mathf.Clamp(intentheight - co.transform.position.y, 0.1f, 1f);
 
 
  }

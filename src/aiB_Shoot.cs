@@ -278,8 +278,7 @@ public class aiB_Shoot : MonoBehaviour, IAIAddable {
 
  bool targetIsFartherThanHitPoint(Vector3 start, Vector3 end, Vector3 target)
  {
-  var bool1 = Vector3.Distance(start, target) > Vector3.Distance(start, end);
-  return bool1;
+  return Vector3.Distance(start, target) > Vector3.Distance(start, end);
  }
 
  public void Blinded(float time)

@@ -102,9 +102,7 @@ public class ai_Tank : aiBase
 
 	void Move ()
 	{
-		Vector3 m_Move = moveinput;
-
-		Move (m_Move);
+		Move (moveinput);
 	}
 
 	void HandleCombat ()

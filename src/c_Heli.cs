@@ -128,8 +128,7 @@ public class c_Heli : ControlledObj
         {
             y = 0;
         }
-        float returner = y;
-        return returner;
+        return y;
     }
 
 	void RotateSub ()

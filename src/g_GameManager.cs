@@ -476,8 +476,7 @@ public class g_GameManager : MonoBehaviour {
     string gettime()
     {
         System.DateTime now = System.DateTime.Now;
-        string time = now.ToString("HH:mm:ss");
-        return (time);
+        return now.ToString("HH:mm:ss");
     }
 
     public void SwitchLPC(int newlpc)

@@ -39,13 +39,11 @@ public class g_spawnManager : MonoBehaviour
     {
         // Both sets draw from the same pool, which is sized by spawnspots, so easyspawnspots needs
         // at least as many entries.
-        Transform ret = spawnspots[RandomInt()];
-        return ret;
+        return spawnspots[RandomInt()];
     }
     Transform ReturnEasySpawnSpot()
     {
-        Transform ret = easyspawnspots[RandomInt()];
-        return ret;
+        return easyspawnspots[RandomInt()];
     }
     public Transform GetRandomSpawnSpot()
     {

@@ -57,14 +57,12 @@ public class p_DropOnDeath : MonoBehaviour
     }
     private int roll()
     {
-        int i = UnityEngine.Random.Range(1, 6);
-        return i;
+        return UnityEngine.Random.Range(1, 6);
     }
 
     private Vector3 randomloc()
     {
-        Vector3 loc = transform.position + new Vector3(UnityEngine.Random.Range(-f, f), 0, UnityEngine.Random.Range(-f, f));
-        return loc;
+        return transform.position + new Vector3(UnityEngine.Random.Range(-f, f), 0, UnityEngine.Random.Range(-f, f));
     }
 
     private GameObject spawnboon(int i)
@@ -72,8 +70,7 @@ public class p_DropOnDeath : MonoBehaviour
         var mod = transform.eulerAngles;
         // The yaw becomes the current yaw times a random integer below 360, so a yaw of 0 stays 0.
         mod.y *= UnityEngine.Random.Range(0, 360);
-        GameObject go = Instantiate(boons[i], randomloc(), Quaternion.Euler(mod));
-        return go;
+        return Instantiate(boons[i], randomloc(), Quaternion.Euler(mod));
     }
     private GameObject spawnboon()
     {
@@ -81,8 +78,7 @@ public class p_DropOnDeath : MonoBehaviour
         int bound = g_GameManager.gm.fuelusemod == 0 ? boons.Length - 1 : boons.Length;
 
         int rando = UnityEngine.Random.Range(0, bound);
-        GameObject go = spawnboon(rando);
-        return go;
+        return spawnboon(rando);
     }
 
     public void DropOnDeath()
