@@ -55,8 +55,8 @@ public class RotateTerrain : MonoBehaviour {
         tData.treeInstances = treeInstances;
 
         // Counts detail prototypes; each detail layer is rotated on its own.
-        int treeInstanceCount = tData.detailPrototypes.Length;
-        for (int k = 0; k < treeInstanceCount; k++) {
+        int detailLayerCount = tData.detailPrototypes.Length;
+        for (int k = 0; k < detailLayerCount; k++) {
             int[,] detailData = tData.GetDetailLayer(0, 0, tData.detailWidth, tData.detailHeight, k);
             int[,] rotDetailData = new int[detailData.GetLength(0), detailData.GetLength(1)];
             for (j = 0; j < tData.detailHeight; j++) {

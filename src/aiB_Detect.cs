@@ -127,11 +127,11 @@ public class aiB_Detect : MonoBehaviour, IAIAddable {
 
             foreach (DamageDealer d in enemydd) {
                 d_Materiel m = d.materiel;
-                float t = Vector3.Distance(lookloc.position, m.transform.position);
+                float dist = Vector3.Distance(lookloc.position, m.transform.position);
                 // SetTarget runs for every closer enemy met, so the last call wins; if enemies
                 // exist but none is closer than scanrange, the previous target stays.
-                if (t < curdist) {
-                    curdist = t;
+                if (dist < curdist) {
+                    curdist = dist;
                     SetTarget(d.materiel);
                 }
             }

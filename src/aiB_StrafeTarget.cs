@@ -107,8 +107,8 @@ public class aiB_StrafeTarget : MonoBehaviour, IAIAddable
 
    closest = Mathf.Infinity;
 
-   var distfront = Vector3.Distance(mover.baseObject.position, dirs[1]);
-   var distback = Vector3.Distance(mover.baseObject.position, dirs[2]);
+   var distright = Vector3.Distance(mover.baseObject.position, dirs[1]);
+   var distleft = Vector3.Distance(mover.baseObject.position, dirs[2]);
 
    for(int i = 0; i < dirs.Length; i++)
    {

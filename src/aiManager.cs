@@ -98,48 +98,48 @@ public class aiManager : MonoBehaviour
 
    allAIScripts.Add(addable);
    var str = go.gameObject.name + "" + go.GetType().ToString().Replace("aiB", "");
-   List<IAIAddable> tempand = null;
+   List<IAIAddable> addableList = null;
    if(addable is aiB_Detect)
    {
     detectors.Add(addable);
-    tempand = detectors;
+    addableList = detectors;
    } else
    if(addable is aiB_Aim)
    {
     aimers.Add(addable);
-    tempand = aimers;
+    addableList = aimers;
    } else
    if(addable is aiB_MoveHeli)
    {
     helis.Add(addable);
-    tempand = helis;
+    addableList = helis;
    } else
    if(addable is aiB_Move)
    {
     movers.Add(addable);
-    tempand = movers;
+    addableList = movers;
    } else
    if(addable is c_FCS)
    {
     FCSs.Add(addable);
-    tempand = FCSs;
+    addableList = FCSs;
    } else
    if(addable is aiB_Shoot)
    {
     shooters.Add(addable);
-    tempand = shooters;
+    addableList = shooters;
    }
    else
    {
     aiScripts.Add(addable);
-    tempand = aiScripts;
+    addableList = aiScripts;
    }
 
-   asatDictionary.Add(addable, tempand);
+   asatDictionary.Add(addable, addableList);
   } else {
    allAIScripts.Remove(addable);
-   var temper = asatDictionary[addable];
-   temper.Remove(addable);
+   var addableList = asatDictionary[addable];
+   addableList.Remove(addable);
    asatDictionary.Remove(addable);
 
    if(addable is aiB_Detect)

@@ -186,7 +186,7 @@ public class c_Mech : ControlledObj {
             {
                 shieldSet = true;
                 legShield.localPosition = legShieldDown;
-                RestoreMechMoverSpeeds(false);
+                SetMechMoverSpeeds(false);
             }
         }
         else
@@ -195,7 +195,7 @@ public class c_Mech : ControlledObj {
             if (currShieldAngle <= shieldin)
             {
                 shieldSet = true;
-                RestoreMechMoverSpeeds(true);
+                SetMechMoverSpeeds(true);
             }
         }
 
@@ -213,13 +213,13 @@ public class c_Mech : ControlledObj {
         else
         {
             legShield.localPosition = Vector3.zero;
-            RestoreMechMoverSpeeds(true);
+            SetMechMoverSpeeds(true);
         }
 
         shieldSet = false;
     }
 
-    void RestoreMechMoverSpeeds(bool fullspeed)
+    void SetMechMoverSpeeds(bool fullspeed)
     {
         if(!fullspeed)
         {
@@ -450,7 +450,7 @@ public class c_Mech : ControlledObj {
         {
             shieldOughtBeActive = false;
             shieldSet = true;
-            RestoreMechMoverSpeeds(true);
+            SetMechMoverSpeeds(true);
             currShieldAngle = shieldin;
             shieldMount.localEulerAngles = Vector3.up * currShieldAngle;
             legShield.localPosition = Vector3.zero;

@@ -239,8 +239,8 @@ public class d_wep_Gun : Weapon {
 			spawnrot = Quaternion.Euler(appliedrot);
 			
 			GameObject bul = ProjectilePool.pool.PseudoInstantiate(projectile.gameObject, spawnpos, spawnrot, true,myDamageDealer);
-			Rigidbody asdf = bul.GetComponent<Rigidbody>();
-			RaycastProjectile rp = asdf.GetComponent<RaycastProjectile>();
+			Rigidbody bulrb = bul.GetComponent<Rigidbody>();
+			RaycastProjectile rp = bulrb.GetComponent<RaycastProjectile>();
 			rp.velomod = velomod;
 		}
 
@@ -258,7 +258,7 @@ public class d_wep_Gun : Weapon {
 				ejectportrot =  ejectPort.transform.rotation;
 			}
 			GameObject shel = ProjectilePool.pool.PseudoInstantiate(Shell.gameObject, ejectportpos, ejectportrot, false,myDamageDealer);
-			Rigidbody asdf = shel.GetComponent<Rigidbody>();
+			Rigidbody shelrb = shel.GetComponent<Rigidbody>();
 			Vector3 ejectiondir;
 			if (sequentialbarrels) {
 				ejectiondir = Spawn.up;
@@ -267,8 +267,8 @@ public class d_wep_Gun : Weapon {
 				ejectiondir = ejectPort.up;
 				ejectiondir.z += Random.Range(-ejectvarianc, ejectvarianc);
 			}
-			asdf.velocity = ejectiondir * ejectForce;
-			ProjectilePool.pool.PseudoDestroy(asdf.gameObject, shelldura);
+			shelrb.velocity = ejectiondir * ejectForce;
+			ProjectilePool.pool.PseudoDestroy(shelrb.gameObject, shelldura);
 		}
 		if (!loopaudio) {
 			audioSource.Play();

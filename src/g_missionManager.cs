@@ -58,22 +58,22 @@ public class g_missionManager : MonoBehaviour
             // The tile is held in a loop-local variable so each button's delegate captures its own
             // tile and not the last one.
             TerrainTile currentterrainTile = terrainTiles[j];
-            var uiimages = newButton.GetComponentsInChildren<Button>();
+            var buttons = newButton.GetComponentsInChildren<Button>();
 
             //camera around requested tile
-            for (int o = 0; o < uiimages.Length; o++)
+            for (int o = 0; o < buttons.Length; o++)
             {
                 // Every button in the entry, including the seed buttons, also frames the camera on
                 // this tile.
-                uiimages[o].onClick.AddListener(delegate { SetCamOnTerrainTile(currentterrainTile); });
+                buttons[o].onClick.AddListener(delegate { SetCamOnTerrainTile(currentterrainTile); });
             }
 
             TileButtonResponder tbr = newButton.AddComponent<TileButtonResponder>();
 
             // The prefab must have at least three Button components in hierarchy order: index 1
             // adds a seed and index 2 removes one.
-            uiimages[1].onClick.AddListener(delegate { tbr.AddSeed(true); });
-            uiimages[2].onClick.AddListener(delegate { tbr.AddSeed(false); });
+            buttons[1].onClick.AddListener(delegate { tbr.AddSeed(true); });
+            buttons[2].onClick.AddListener(delegate { tbr.AddSeed(false); });
 
             tbr.Init(currentterrainTile);
             tbrs.Add(tbr);

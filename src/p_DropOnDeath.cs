@@ -11,7 +11,7 @@ public class p_DropOnDeath : MonoBehaviour
     public bool logBoonRolls;
     public bool drophealth;
     private bool Quitted;
-    private float f = 1;
+    private float spread = 1;
 
     private void RollForBoon()
     {
@@ -62,7 +62,7 @@ public class p_DropOnDeath : MonoBehaviour
 
     private Vector3 randomloc()
     {
-        return transform.position + new Vector3(UnityEngine.Random.Range(-f, f), 0, UnityEngine.Random.Range(-f, f));
+        return transform.position + new Vector3(UnityEngine.Random.Range(-spread, spread), 0, UnityEngine.Random.Range(-spread, spread));
     }
 
     private GameObject spawnboon(int i)
